@@ -1,0 +1,83 @@
+// Stand-in for the Unity engine (UnityEngine): Inspector and serialization attributes, UnityEvent and SceneManager.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
+    public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
+    public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+    public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
+    public class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+    public sealed class DisallowMultipleComponent : Attribute { }
+    public sealed class ExecuteInEditMode : Attribute { }
+    public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public Type m_Type0, m_Type1, m_Type2;
+        public RequireComponent(Type t) { m_Type0 = t; }
+        public RequireComponent(Type t, Type t1) : this(t) { m_Type1 = t1; }
+        public RequireComponent(Type t, Type t1, Type t2) : this(t, t1) { m_Type2 = t2; }
+    }
+}
+
+namespace UnityEngine.Serialization
+{
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
+}
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 a);
+    public delegate void UnityAction<T0, T1>(T0 a, T1 b);
+    public delegate void UnityAction<T0, T1, T2>(T0 a, T1 b, T2 c);
+
+    /// Listeners added in code; not serialized, so a clone starts without them.
+    [Serializable]
+    public abstract class UnityEventBase<D> where D : Delegate
+    {
+        [NonSerialized] internal List<D> calls = new List<D>();
+        public void AddListener(D d) { calls.Add(d); }
+        public void RemoveListener(D d) { calls.Remove(d); }
+        public void RemoveAllListeners() { calls.Clear(); }
+        public int GetPersistentEventCount() => 0;
+        internal void Fire(Action<D> f)
+        {
+            foreach (D d in calls.ToArray())
+            {
+                try
+                {
+                    f(d);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+        }
+    }
+    [Serializable] public class UnityEvent : UnityEventBase<UnityAction> { public void Invoke() => Fire(d => d()); }
+    [Serializable] public class UnityEvent<T0> : UnityEventBase<UnityAction<T0>> { public void Invoke(T0 a) => Fire(d => d(a)); }
+    [Serializable] public class UnityEvent<T0, T1> : UnityEventBase<UnityAction<T0, T1>> { public void Invoke(T0 a, T1 b) => Fire(d => d(a, b)); }
+    [Serializable] public class UnityEvent<T0, T1, T2> : UnityEventBase<UnityAction<T0, T1, T2>> { public void Invoke(T0 a, T1 b, T2 c) => Fire(d => d(a, b, c)); }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        public string name => "Main";
+        public int buildIndex => 0;
+    }
+    public static class SceneManager
+    {
+        public static Scene GetActiveScene() => new Scene();
+        public static void LoadScene(string name) { Debug.Log("LoadScene " + name); }
+        public static void LoadScene(int index) { Debug.Log("LoadScene " + index); }
+    }
+}

@@ -1,0 +1,110 @@
+// Stand-in for the Unity engine (UnityEngine): Transform, the parent/child hierarchy with local and world values.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum Space { World, Self }
+
+    public class Transform : Component, IEnumerable
+    {
+        internal Vector3 lp, ls = Vector3.one;
+        internal Quaternion lr = Quaternion.identity;
+        internal Transform par;
+        internal List<Transform> kids = new List<Transform>();
+
+        public Vector3 localPosition { get => lp; set => lp = value; }
+        public Quaternion localRotation { get => lr; set => lr = value; }
+        public Vector3 localScale { get => ls; set => ls = value; }
+        public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
+        public Vector3 position
+        {
+            get { return par == null ? lp : par.TransformPoint(lp); }
+            set { lp = par == null ? value : par.InverseTransformPoint(value); }
+        }
+        public Quaternion rotation
+        {
+            get { return par == null ? lr : par.rotation * lr; }
+            set { lr = par == null ? value : Quaternion.Inverse(par.rotation) * value; }
+        }
+        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 lossyScale => par == null ? ls : Vector3.Scale(par.lossyScale, ls);
+        public Vector3 right => rotation * Vector3.right;
+        public Vector3 up => rotation * Vector3.up;
+        public Vector3 forward => rotation * Vector3.forward;
+        public Transform parent { get => par; set => SetParent(value, true); }
+        public Transform root => par == null ? this : par.root;
+        public int childCount => kids.Count;
+        public Transform GetChild(int i) => kids[i];
+        public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
+        public bool IsChildOf(Transform p) => this == p || (par != null && par.IsChildOf(p));
+
+        public Vector3 TransformPoint(Vector3 p)
+        {
+            Vector3 v = lp + lr * Vector3.Scale(ls, p);
+            return par == null ? v : par.TransformPoint(v);
+        }
+        public Vector3 InverseTransformPoint(Vector3 p)
+        {
+            Vector3 v = Quaternion.Inverse(lr) * ((par == null ? p : par.InverseTransformPoint(p)) - lp);
+            return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
+        }
+        private static float Div(float a, float b) => b == 0 ? 0 : a / b;
+        public Vector3 TransformDirection(Vector3 d) => rotation * d;
+        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
+        public void Translate(Vector3 v) { Translate(v, Space.Self); }
+        public void Translate(Vector3 v, Space s) { position += s == Space.Self ? TransformDirection(v) : v; }
+        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
+        public void Rotate(Vector3 e) { Rotate(e, Space.Self); }
+        public void Rotate(Vector3 e, Space s)
+        {
+            if (s == Space.Self) lr = lr * Quaternion.Euler(e);
+            else rotation = Quaternion.Euler(e) * rotation;
+        }
+        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+
+        public void SetParent(Transform p) { SetParent(p, true); }
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            if (p == par || (p != null && p.IsChildOf(this)))
+            {
+                return;
+            }
+            bool was = go.activeInHierarchy;
+            Vector3 wp = position, s = lossyScale;
+            Quaternion wr = rotation;
+            if (par != null) par.kids.Remove(this);
+            par = p;
+            if (p != null) p.kids.Add(this);
+            if (worldPositionStays)
+            {
+                position = wp;
+                rotation = wr;
+                Vector3 ps = p == null ? Vector3.one : p.lossyScale;
+                ls = new Vector3(Div(s.x, ps.x), Div(s.y, ps.y), Div(s.z, ps.z));
+            }
+            Engine.Switch(go, was);
+        }
+        public int GetSiblingIndex() => par == null ? 0 : par.kids.IndexOf(this);
+        public void SetSiblingIndex(int i)
+        {
+            if (par != null)
+            {
+                par.kids.Remove(this);
+                par.kids.Insert(Mathf.Clamp(i, 0, par.kids.Count), this);
+            }
+        }
+        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
+        public void SetAsFirstSibling() { SetSiblingIndex(0); }
+        public Transform Find(string path)
+        {
+            Transform t = this;
+            foreach (string n in path.Split('/'))
+            {
+                t = t.kids.Find(k => k.go.name == n);
+                if (t == null) return null;
+            }
+            return t;
+        }
+    }
+}
