@@ -6,7 +6,7 @@ using UnityEngine;
 public class ClownEvents : MonoBehaviour
 {
     private static ClownEvents _instance;
-    private string url = "https://sheets.googleapis.com/v4/spreadsheets/YOUR_SPREADSHEET_ID?key=YOUR_API_KEY&ranges=a1:e2&fields=sheets(data.rowData.values.effectiveValue)";
+    [SerializeField] private string url = "https://sheets.googleapis.com/v4/spreadsheets/YOUR_SPREADSHEET_ID?key=YOUR_API_KEY&ranges=a1:e2&fields=sheets(data.rowData.values.effectiveValue)";
     public Dictionary<string, string> EventMap = new Dictionary<string, string>();
     public static Action onSpecialEvent;
 

@@ -345,8 +345,7 @@ public class MapGenerator : MonoBehaviour
         ResetPositions(easterWallList);
         DeathIconPool.Instance.ResetIcons();
 
-        // Each entry in idleWeaponList must carry an IdleRangeWeapon, or GetComponent returns null
-        // and the next line fails; the same holds inside ResetRangeWeaponsData.
+        // Refreshes the range weapons' data; idle melee weapons carry no IdleRangeWeapon and are skipped.
         ResetRangeWeaponsData();
         PowerUpPool.Instance.ResetPool();
 
@@ -524,7 +523,8 @@ public class MapGenerator : MonoBehaviour
 		for (int i = 0; i < idleWeaponList.Count; i++)
 		{
 			IdleRangeWeapon weapon = idleWeaponList[i].GetComponent<IdleRangeWeapon>();
-			weapon.SetData(GameManager.Instance.GetRangeWeapon(weapon.Data.type));
+			if (weapon != null)
+				weapon.SetData(GameManager.Instance.GetRangeWeapon(weapon.Data.type));
 		}
     }
 

@@ -76,7 +76,26 @@ public class MenuScreen : UIScreen
         EventDateChecker();
 
         EventCheck();
+        EventButton.onClick.AddListener(StartWithEvent);
+        PlayButtonMultiple.GetComponentInChildren<Button>(true).onClick.AddListener(() => AdManager.Instance.ShowRewardedAd(AdManager.RewardedAdFrom.BigButton));
+    }
 
+    private void OnEnable()
+    {
+        AdManager.OnRewardedAdResult += Handle_RewardedAdResult;
+    }
+
+    private void OnDisable()
+    {
+        AdManager.OnRewardedAdResult -= Handle_RewardedAdResult;
+    }
+
+    private void Handle_RewardedAdResult(AdManager.RewardedAdFrom from, FyberPlugin.AdStatus status, AdManager.RewardedVideoResult result)
+    {
+        if (from == AdManager.RewardedAdFrom.BigButton && result == AdManager.RewardedVideoResult.CLOSE_FINISHED)
+        {
+            StartStronger();
+        }
     }
 
     public void NameValueChanged(string value)

@@ -6,6 +6,8 @@ public class WeaponHolder : MonoBehaviour
 
     public Character owner;
 
+    public Vector2 position { get { return transform.position; } }
+
     private Vector2 direction;
 
     public Vector2 Direction

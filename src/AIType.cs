@@ -1,0 +1,5 @@
+public enum AIType
+{
+    Coward,
+    Brave
+}

@@ -1,0 +1,43 @@
+using UnityEngine;
+
+public class BunnyPerception : MonoBehaviour
+{
+    [SerializeField] private float wanderChangeTime = 2f;
+
+    private Bunny bunny;
+    private Vector2 wanderDirection;
+    private float nextWanderChange;
+
+    private void Awake()
+    {
+        bunny = GetComponent<Bunny>();
+    }
+
+    /// <summary>
+    /// Away from the nearest character in detection range once health is at CriticHealth or below,
+    /// else a wander direction picked anew every wanderChangeTime seconds.
+    /// </summary>
+    public Vector2 GetDirection()
+    {
+        if (bunny.Health <= bunny.CriticHealth)
+        {
+            Character nearest = Character.FindNearest(bunny, Values.Instance.CharacterDetectionRange);
+            if (nearest != null)
+            {
+                return (bunny.position - nearest.position).normalized;
+            }
+        }
+        if (nextWanderChange <= Time.time)
+        {
+            nextWanderChange = Time.time + wanderChangeTime;
+            wanderDirection = Utilities.DegtoVector2(Random.Range(0f, 360f));
+        }
+        return wanderDirection;
+    }
+
+    public void ResetPerception()
+    {
+        wanderDirection = Vector2.zero;
+        nextWanderChange = 0;
+    }
+}

@@ -1,0 +1,13 @@
+namespace DalraVo.Achievement
+{
+    public enum AchievementType
+    {
+        PlayEasterEvent
+    }
+
+    public enum AchievementStatus
+    {
+        Locked,
+        Unlocked
+    }
+}

@@ -1,0 +1,8 @@
+public enum MeleeWeaponType
+{
+    BareHand,
+    Stick,
+    Knife,
+    Sword,
+    Axe
+}

@@ -1,0 +1,8 @@
+public enum PowerUpType
+{
+    HealthRegen,
+    SpeedUp,
+    BulletSpeedUp,
+    Shield,
+    Mask
+}

@@ -1,0 +1,8 @@
+public enum RangeWeaponType
+{
+    Laser,
+    Flame,
+    MiniGun,
+    ShotGun,
+    Triple
+}

@@ -1,0 +1,11 @@
+public enum UIScreenType
+{
+    Menu,
+    Tutorial,
+    Achievement,
+    Skins,
+    Loading,
+    Game,
+    Result,
+    Screenshot
+}
