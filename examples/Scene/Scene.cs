@@ -27,7 +27,7 @@ public static class Scene
         // A new scene starts as a new process would: no handler of an earlier scene stays on a static event.
         foreach (Type t in typeof(Values).Assembly.GetTypes().Concat(typeof(AnalyticManager).Assembly.GetTypes()).Where(t => !t.ContainsGenericParameters))
         {
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsInitOnly && typeof(Delegate).IsAssignableFrom(f.FieldType)))
             {
                 f.SetValue(null, null);
             }
