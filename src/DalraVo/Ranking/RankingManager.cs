@@ -163,13 +163,17 @@ namespace DalraVo.Ranking
                 temp += AiRankHistogram[i];
             }
 
+            // The tally resets once a full batch of totalAiCount has been handed out, so the next
+            // call starts a fresh distribution.
+            if (temp == totalAiCount + 1)
+            {
+                AiRankHistogram = new int[3];
+                temp = 1;
+            }
+
             // Cumulative share drives the tier: under 5% gold, under 20% silver, the rest bronze.
             // With 20 AIs the first one is 5%, so it lands in silver.
             float percentage = ((float)temp / totalAiCount) * 100;
-
-            // The tally resets once a full batch of totalAiCount has been handed out, so the next
-            // call starts a fresh distribution.
-            if (temp == totalAiCount) AiRankHistogram = new int[3];
 
             if (percentage < 5)
             {
