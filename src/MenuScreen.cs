@@ -346,10 +346,10 @@ public class MenuScreen : UIScreen
             // EventEndDate is parsed with the current culture on every call.
             if (System.DateTime.Compare(System.Convert.ToDateTime(Values.Instance.EventEndDate), System.DateTime.Now) >= 0)
             {
-                // The time left is stored as a DateTime counted from year 1, so Day - 1 gives
-                // whole days left; e.g. 2 days 5 hours left shows 2D:5H.
+                // The time left is stored as a DateTime counted from year 1, so its whole days since
+                // then are the days left; e.g. 2 days 5 hours left shows 2D:5H.
                 EventDateCounter = new System.DateTime((System.Convert.ToDateTime(Values.Instance.EventEndDate) - System.DateTime.Now).Ticks);
-                eventTimeRemaining.text = $"{EventDateCounter.Day-1}<size=80%>D<size=100%>:{EventDateCounter.Hour}<size=80%>H<size=100%>:{EventDateCounter.Minute}<size=80%>M";
+                eventTimeRemaining.text = $"{(EventDateCounter - System.DateTime.MinValue).Days}<size=80%>D<size=100%>:{EventDateCounter.Hour}<size=80%>H<size=100%>:{EventDateCounter.Minute}<size=80%>M";
             }
             else
             {

@@ -305,8 +305,8 @@ public static class Scene
         action.onClick.AddListener(tutorial.Handle_ActionButton);
         tutorial.actionMobileButtonText = Label("ActionText", action.transform);
 
-        Screen<UIScreen>("AchievementScreen", UIScreenType.Achievement, ui, controller);
-        Screen<UIScreen>("SkinsScreen", UIScreenType.Skins, ui, controller);
+        Button("BackButton", Screen<UIScreen>("AchievementScreen", UIScreenType.Achievement, ui, controller).transform).onClick.AddListener(controller.OpenMenuScreen);
+        Button("BackButton", Screen<UIScreen>("SkinsScreen", UIScreenType.Skins, ui, controller).transform).onClick.AddListener(controller.OpenMenuScreen);
         Make("LoadingTips", Screen<LoadingScreen>("LoadingScreen", UIScreenType.Loading, ui, controller).transform).SetActive(false);
 
         UIScreen gameScreen = Screen<UIScreen>("GameScreen", UIScreenType.Game, ui, controller);
