@@ -1,5 +1,6 @@
 // Stand-in for the in-app billing store (DalraVo.IAP over UnityEngine.Purchasing): a catalog of the no-ads product; purchases fail unless a test sets AnswerPaid.
 using System;
+using System.Collections;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -104,8 +105,10 @@ namespace DalraVo.IAP
             }
         }
 
-        private void Start()
+        /// <summary>Answers a frame later: a real store's initialisation reports after the scene has started.</summary>
+        private IEnumerator Start()
         {
+            yield return null;
             if (string.IsNullOrEmpty(noAdsProductId))
             {
                 Debug.Log("Store: would fail to initialise, no products");
@@ -113,7 +116,7 @@ namespace DalraVo.IAP
                 {
                     OnStoreInitializeFailed();
                 }
-                return;
+                yield break;
             }
             Debug.Log("Store: would initialise with product " + noAdsProductId);
             Product product = new Product

@@ -1,4 +1,4 @@
-// Stand-in for the Fyber ad SDK (FyberPlugin): every request fills at once and every ad plays to the end.
+// Stand-in for the Fyber ad SDK (FyberPlugin): every request fills at once (no fill while a test sets NoFill) and every ad plays to the end.
 using System;
 using UnityEngine;
 
@@ -185,11 +185,18 @@ namespace FyberPlugin
             return this;
         }
 
+        /// <summary>Test switch: requests answer no fill while set. Nothing else sets it.</summary>
+        public static bool NoFill;
+
         /// <summary>Fills at once with an ad of the requester's format.</summary>
         public void Request()
         {
-            Debug.Log("Fyber: would request a " + format + " ad (filled)");
-            if (callback != null)
+            Debug.Log("Fyber: would request a " + format + " ad" + (NoFill ? " (no fill)" : " (filled)"));
+            if (NoFill && callback != null)
+            {
+                callback.OnAdNotAvailable(format);
+            }
+            else if (callback != null)
             {
                 callback.OnAdAvailable(format == AdFormat.BANNER ? new BannerAd() : new Ad(format));
             }
