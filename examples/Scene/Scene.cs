@@ -332,8 +332,9 @@ public static class Scene
         result.VictoryLastKill = Label("VictoryLastKill", result.VictoryBoard.transform);
         result.LastVictoryTime = Label("LastVictoryTime", result.VictoryBoard.transform);
         result.VictoryIcon = Make("VictoryIcon", e);
-        result.VictoryStarCount = Make("VictoryStarCount", e);
-        result.VictoryAnim = Make("VictoryAnim", e).AddComponent<Animator>();
+        // Parts of the victory board: hidden with it on a defeat.
+        result.VictoryStarCount = Make("VictoryStarCount", result.VictoryBoard.transform);
+        result.VictoryAnim = Make("VictoryAnim", result.VictoryBoard.transform).AddComponent<Animator>();
         result.VictoryAnim.SetClip("Show", 1f);
         result.DefeatBoard = Make("DefeatBoard", e);
         result.DefeatRank = Label("DefeatRank", result.DefeatBoard.transform);
