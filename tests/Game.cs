@@ -23,6 +23,8 @@ public static class Game
             PlayerPrefs.SetInt("TutorialShowed", 1);
         }
         values = overrides;
+        // The random stream starts where a new process's does.
+        UnityEngine.Random.InitState(1);
         Launch();
     }
 
