@@ -43,9 +43,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] internal List<D> calls = new List<D>();
         public void AddListener(D d) { calls.Add(d); }
-        public void RemoveListener(D d) { calls.Remove(d); }
-        public void RemoveAllListeners() { calls.Clear(); }
-        public int GetPersistentEventCount() => 0;
         internal void Fire(Action<D> f)
         {
             foreach (D d in calls.ToArray())
@@ -72,11 +69,9 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name => "Main";
-        public int buildIndex => 0;
     }
     public static class SceneManager
     {
-        public static Scene GetActiveScene() => new Scene();
         public static void LoadScene(string name) { Debug.Log("LoadScene " + name); }
         public static void LoadScene(int index) { Debug.Log("LoadScene " + index); }
     }

@@ -269,11 +269,8 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time;
         public static int frameCount { get; internal set; }
         public static float timeScale = 1;
-        public static float fixedDeltaTime = 0.02f;
     }
 
     /// The messages a component type answers, found by name on its own type first, then its bases.

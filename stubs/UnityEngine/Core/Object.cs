@@ -16,7 +16,6 @@ namespace UnityEngine
         internal bool destroyed;
 
         public virtual string name { get => objName; set => objName = value; }
-        public int GetInstanceID() => id;
         public override int GetHashCode() => id;
         public override bool Equals(object o) => ReferenceEquals(this, o) || (o == null && destroyed);
         public override string ToString() => name + " (" + GetType().FullName + ")";
@@ -27,8 +26,6 @@ namespace UnityEngine
 
         public static void Destroy(Object o) { Destroy(o, 0); }
         public static void Destroy(Object o, float t) { if (o) Engine.QueueDestroy(o, t); }
-        public static void DestroyImmediate(Object o) { if (o) Engine.DestroyNow(o); }
-        public static void DontDestroyOnLoad(Object o) { }
         public static Object Instantiate(Object o) => Cloner.Clone(o, null, true, null, null);
         public static Object Instantiate(Object o, Transform parent) => Cloner.Clone(o, parent, false, null, null);
         public static Object Instantiate(Object o, Transform parent, bool worldStays) => Cloner.Clone(o, parent, worldStays, null, null);
@@ -217,7 +214,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public static void print(object m) { Debug.Log(m); }
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (!go.activeInHierarchy)

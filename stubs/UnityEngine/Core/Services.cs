@@ -13,7 +13,6 @@ namespace UnityEngine
         private static void Write(string prefix, object m) { Console.WriteLine(prefix + m); }
         public static void Log(object m) { Write("", m); }
         public static void Log(object m, Object context) { Write("", m); }
-        public static void LogFormat(string f, params object[] a) { Write("", string.Format(f, a)); }
         public static void LogWarning(object m) { Write("Warning: ", m); }
         public static void LogWarning(object m, Object context) { Write("Warning: ", m); }
         public static void LogError(object m) { Write("Error: ", m); }
@@ -51,14 +50,11 @@ namespace UnityEngine
         }
         private static T Get<T>(string key, T d) => Data.TryGetValue(key, out object v) && v is T t ? t : d;
         public static int GetInt(string key, int d = 0) => Get(key, d);
-        public static float GetFloat(string key, float d = 0) => Get(key, d);
         public static string GetString(string key, string d = "") => Get(key, d);
         public static void SetInt(string key, int v) { Data[key] = v; }
-        public static void SetFloat(string key, float v) { Data[key] = v; }
         public static void SetString(string key, string v) { Data[key] = v ?? ""; }
         public static bool HasKey(string key) => Data.ContainsKey(key);
         public static void DeleteKey(string key) { Data.Remove(key); }
-        public static void DeleteAll() { Data.Clear(); }
         public static void Save()
         {
             using (FileStream fs = File.Create(path))
@@ -130,8 +126,6 @@ namespace UnityEngine
         public static string identifier => "com.example.arena";
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
-        public static string persistentDataPath => Directory.GetCurrentDirectory();
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
         public static void Quit() { Debug.Log("Application.Quit"); }
     }

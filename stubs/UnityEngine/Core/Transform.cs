@@ -16,7 +16,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => lp; set => lp = value; }
         public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
         public Vector3 position
         {
             get { return par == null ? lp : par.TransformPoint(lp); }
@@ -51,7 +50,6 @@ namespace UnityEngine
         }
         private static float Div(float a, float b) => b == 0 ? 0 : a / b;
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         public void Translate(Vector3 v) { Translate(v, Space.Self); }
         public void Translate(Vector3 v, Space s) { position += s == Space.Self ? TransformDirection(v) : v; }
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
@@ -86,16 +84,6 @@ namespace UnityEngine
             Engine.Switch(go, was);
         }
         public int GetSiblingIndex() => par == null ? 0 : par.kids.IndexOf(this);
-        public void SetSiblingIndex(int i)
-        {
-            if (par != null)
-            {
-                par.kids.Remove(this);
-                par.kids.Insert(Mathf.Clamp(i, 0, par.kids.Count), this);
-            }
-        }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public Transform Find(string path)
         {
             Transform t = this;

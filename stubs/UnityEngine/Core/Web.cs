@@ -31,7 +31,6 @@ namespace UnityEngine
         public string url { get; private set; }
         public bool isDone => task == null || task.IsCompleted;
         public override bool keepWaiting => !isDone;
-        public float progress => isDone ? 1 : 0;
         private void Finish()
         {
             if (task != null && task.IsCompleted && data == null && fault == null)
@@ -43,7 +42,6 @@ namespace UnityEngine
         public string error { get { Finish(); return fault; } }
         public byte[] bytes { get { Finish(); return data ?? new byte[0]; } }
         public string text => Encoding.UTF8.GetString(bytes);
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s);
         public void Dispose() { }
     }
 }

@@ -5,15 +5,13 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum RigidbodyType2D { Dynamic, Kinematic, Static }
-    public enum ForceMode2D { Force, Impulse }
-
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public float angularVelocity, mass = 1f, drag, angularDrag = 0.05f, gravityScale = 1f;
+        public float angularVelocity, drag, angularDrag = 0.05f, gravityScale = 1f;
         public RigidbodyType2D bodyType;
         [NonSerialized] internal bool synced;
-        [NonSerialized] private Vector2 pos, force;
+        [NonSerialized] private Vector2 pos;
         [NonSerialized] private float rot;
         [NonSerialized] private Vector3 lastPos;
         [NonSerialized] private Quaternion lastRot;
@@ -40,13 +38,6 @@ namespace UnityEngine
             set { Sync(); rot = value; rotSet = true; }
         }
 
-        public void MovePosition(Vector2 p) { movePos = true; movePosTo = p; }
-        public void MoveRotation(float angle) { moveRot = true; moveRotTo = angle; }
-
-        public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force)
-        {
-            if (mode == ForceMode2D.Impulse) velocity += f / mass; else force += f;
-        }
 
         private void Sync()
         {
@@ -74,11 +65,10 @@ namespace UnityEngine
             float r0 = rot;
             if (bodyType == RigidbodyType2D.Dynamic)
             {
-                velocity += (Physics2D.gravity * gravityScale + force / mass) * dt;
+                velocity += Physics2D.gravity * gravityScale * dt;
                 velocity *= 1f / (1f + dt * drag);
                 angularVelocity *= 1f / (1f + dt * angularDrag);
             }
-            force = Vector2.zero;
             if (bodyType != RigidbodyType2D.Static)
             {
                 pos += velocity * dt;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Animator playing states whose clip data the scene gives, animation events, AnimationCurve.
+// Stand-in for the Unity engine (UnityEngine): Animator playing states whose clip data the scene gives, animation events, AnimationCurve (keys only).
 using System;
 using System.Collections.Generic;
 
@@ -65,60 +65,13 @@ namespace UnityEngine
     [Serializable]
     public struct Keyframe
     {
-        public float time, value, inTangent, outTangent;
-
-        public Keyframe(float time, float value) : this(time, value, 0, 0) { }
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time;
-            this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
-        }
+        public float time, value;
     }
 
+    /// <summary>Holds its keys only: RankingData keeps one and nothing evaluates it.</summary>
     [Serializable]
     public class AnimationCurve
     {
-        public Keyframe[] keys;
-
-        public AnimationCurve() : this(new Keyframe[0]) { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
-
-        public int length { get { return keys.Length; } }
-
-        /// <summary>Hermite interpolation between keys by their tangents; clamped outside.</summary>
-        public float Evaluate(float t)
-        {
-            int n = keys.Length;
-            if (n == 0) return 0;
-            if (t <= keys[0].time) return keys[0].value;
-            if (t >= keys[n - 1].time) return keys[n - 1].value;
-            int i = 1;
-            while (keys[i].time < t) i++;
-            Keyframe a = keys[i - 1], b = keys[i];
-            float d = b.time - a.time, s = (t - a.time) / d, s2 = s * s, s3 = s2 * s;
-            return (2 * s3 - 3 * s2 + 1) * a.value + (s3 - 2 * s2 + s) * d * a.outTangent + (-2 * s3 + 3 * s2) * b.value + (s3 - s2) * d * b.inTangent;
-        }
-
-        /// <summary>Adds a key with a smooth tangent (the slope between its neighbours); returns its index.</summary>
-        public int AddKey(float time, float value)
-        {
-            int i = AddKey(new Keyframe(time, value));
-            if (i > 0 && i < keys.Length - 1)
-                keys[i].inTangent = keys[i].outTangent = (keys[i + 1].value - keys[i - 1].value) / (keys[i + 1].time - keys[i - 1].time);
-            return i;
-        }
-
-        public int AddKey(Keyframe key)
-        {
-            List<Keyframe> l = new List<Keyframe>(keys);
-            int i = l.FindIndex(k => k.time >= key.time);
-            if (i >= 0 && l[i].time == key.time) return -1;
-            if (i < 0) i = l.Count;
-            l.Insert(i, key);
-            keys = l.ToArray();
-            return i;
-        }
+        public Keyframe[] keys = new Keyframe[0];
     }
 }

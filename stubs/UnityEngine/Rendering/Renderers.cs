@@ -29,7 +29,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
     }
 
     public class MeshRenderer : Renderer { }
@@ -49,7 +48,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         private static readonly List<Camera> cams = new List<Camera>();
-        public bool orthographic = true;
         public float orthographicSize = 5f;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public RenderTexture targetTexture;

@@ -231,7 +231,6 @@ namespace UnityEngine
         }
 
         public void SetTextureOffset(string name, Vector2 value) { offsets[name] = value; }
-        public Vector2 GetTextureOffset(string name) { return offsets.TryGetValue(name, out Vector2 v) ? v : Vector2.zero; }
     }
 
     public class Mesh : Object
@@ -248,7 +247,5 @@ namespace UnityEngine
         }
 
         public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; colors32 = new Color32[0]; }
-        public void RecalculateBounds() { }
-        public void RecalculateNormals() { }
     }
 }

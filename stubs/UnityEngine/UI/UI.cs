@@ -47,8 +47,6 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
     public class MaskableGraphic : Graphic { }
@@ -56,7 +54,6 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
     }
 
     public class RawImage : MaskableGraphic
@@ -126,11 +123,8 @@ namespace UnityEngine.UI
 
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
 
-        public ScaleMode uiScaleMode;
         public Vector2 referenceResolution = new Vector2(800f, 600f);
-        public float matchWidthOrHeight;
     }
 
     public class GraphicRaycaster : UIBehaviour { }
