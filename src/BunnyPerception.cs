@@ -15,7 +15,7 @@ public class BunnyPerception : MonoBehaviour
 
     /// <summary>
     /// Away from the nearest character in detection range once health is at CriticHealth or below,
-    /// else a wander direction picked anew every wanderChangeTime seconds.
+    /// else towards a random point of the map, picked anew every wanderChangeTime seconds.
     /// </summary>
     public Vector2 GetDirection()
     {
@@ -30,7 +30,7 @@ public class BunnyPerception : MonoBehaviour
         if (nextWanderChange <= Time.time)
         {
             nextWanderChange = Time.time + wanderChangeTime;
-            wanderDirection = Utilities.DegtoVector2(Random.Range(0f, 360f));
+            wanderDirection = ((Vector2)(GameManager.Instance.GetRandomPosition(8) - bunny.position)).normalized;
         }
         return wanderDirection;
     }

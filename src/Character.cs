@@ -25,7 +25,6 @@ public class Character : MonoBehaviour
     private int health;
     private bool isAlive;
     private int killCount;
-    private float nextRegenTime;
     private Character target;
     private RangeWeapon rangeWeapon;
     private Collider2D lastPicked;
@@ -74,7 +73,7 @@ public class Character : MonoBehaviour
             rotationDirection = MoveDirection;
         }
 
-        rigidbody.velocity = MoveDirection * (Values.Instance.CharacterSpeed + PowerUpCount(PowerUpType.SpeedUp) * Values.Instance.SpeedUpAmount);
+        rigidbody.velocity = MoveDirection * Values.Instance.CharacterSpeed;
         if (rotationDirection != Vector2.zero)
         {
             float angle = Mathf.Atan2(rotationDirection.y, rotationDirection.x) * Mathf.Rad2Deg;
@@ -85,12 +84,6 @@ public class Character : MonoBehaviour
         if (target != null)
         {
             Attack(rotationDirection);
-        }
-
-        if (nextRegenTime <= Time.time)
-        {
-            nextRegenTime = Time.time + Values.Instance.HealthRegenRate;
-            health = Mathf.Min(Values.Instance.MaxCharacterHealth, health + PowerUpCount(PowerUpType.HealthRegen) * Values.Instance.HealthRegenAmount);
         }
     }
 
@@ -114,19 +107,6 @@ public class Character : MonoBehaviour
     public void AddPowerUp(PowerUpType type)
     {
         powerUpList.Add(type);
-    }
-
-    private int PowerUpCount(PowerUpType type)
-    {
-        int count = 0;
-        foreach (PowerUpType p in powerUpList)
-        {
-            if (p == type)
-            {
-                count++;
-            }
-        }
-        return count;
     }
 
     private void SetTarget(Character newTarget)
@@ -203,8 +183,7 @@ public class Character : MonoBehaviour
         {
             return;
         }
-        int protection = PowerUpCount(PowerUpType.Shield) * Values.Instance.ShieldProtectionPergentage + PowerUpCount(PowerUpType.Mask) * Values.Instance.MaskProtectionPergentage;
-        health -= Mathf.Max(0, amount - amount * protection / 100);
+        health -= amount;
         if (health <= 0)
         {
             if (enemy != null)

@@ -1,9 +1,9 @@
 using UnityEngine;
 
-/// <summary>A character's hit area (layer GameLayers.HitBox); Owner defaults to the Character above it.</summary>
+/// <summary>A character's hit area (layer GameLayers.HitBox); Owner is the Character above it.</summary>
 public class HitBox : MonoBehaviour
 {
-    [SerializeField] private Character owner;
+    private Character owner;
 
     public Character Owner
     {

@@ -80,16 +80,6 @@ public class MenuScreen : UIScreen
         PlayButtonMultiple.GetComponentInChildren<Button>(true).onClick.AddListener(() => AdManager.Instance.ShowRewardedAd(AdManager.RewardedAdFrom.BigButton));
     }
 
-    private void OnEnable()
-    {
-        AdManager.OnRewardedAdResult += Handle_RewardedAdResult;
-    }
-
-    private void OnDisable()
-    {
-        AdManager.OnRewardedAdResult -= Handle_RewardedAdResult;
-    }
-
     private void Handle_RewardedAdResult(AdManager.RewardedAdFrom from, FyberPlugin.AdStatus status, AdManager.RewardedVideoResult result)
     {
         if (from == AdManager.RewardedAdFrom.BigButton && result == AdManager.RewardedVideoResult.CLOSE_FINISHED)
@@ -111,6 +101,7 @@ public class MenuScreen : UIScreen
         // These handlers are removed again in HideScreen so a hidden menu does not react to
         // events.
         AdManager.OnRewardedAdRemoved += Handle_StartStrongerPanel;
+        AdManager.OnRewardedAdResult += Handle_RewardedAdResult;
         AchievementSystem.OnAchievementUnlocked += Handle_AchievementUnlock;
         ClownEvents.onSpecialEvent += EventCheck;
         // Prompts only on return from a match; the rating popup comes before an interstitial, and
@@ -161,6 +152,7 @@ public class MenuScreen : UIScreen
     {
         base.HideScreen();
         AdManager.OnRewardedAdRemoved -= Handle_StartStrongerPanel;
+        AdManager.OnRewardedAdResult -= Handle_RewardedAdResult;
         AchievementSystem.OnAchievementUnlocked -= Handle_AchievementUnlock;
         ClownEvents.onSpecialEvent -= EventCheck;
 

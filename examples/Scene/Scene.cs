@@ -25,14 +25,14 @@ public static class Scene
     {
         Engine.Reset();
         // A new scene starts as a new process would: no handler of an earlier scene stays on a static event.
-        foreach (Type t in typeof(Values).Assembly.GetTypes().Concat(typeof(AnalyticManager).Assembly.GetTypes()).Where(t => !t.ContainsGenericParameters))
+        foreach (Type t in typeof(Values).Assembly.GetTypes().Concat(typeof(AnalyticManager).Assembly.GetTypes())
+            .Where(t => !t.ContainsGenericParameters && (t.Namespace == null || !t.Namespace.StartsWith("UnityEngine"))))
         {
             foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsInitOnly && typeof(Delegate).IsAssignableFrom(f.FieldType)))
             {
                 f.SetValue(null, null);
             }
         }
-        Physics2D.gravity = Vector2.zero;
         UnityEngine.Screen.SetResolution(1080, 1920, true);
         blank = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
         prefabs = Engine.PrefabRoot.transform;
@@ -138,7 +138,6 @@ public static class Scene
     {
         GameObject g = Make(name, parent);
         Rigidbody2D body = g.AddComponent<Rigidbody2D>();
-        body.gravityScale = 0;
         Transform visual = Make("Visual", g.transform).transform;
         Transform left = Make("HandL", visual).transform;
         Transform right = Make("HandR", visual).transform;
@@ -450,7 +449,7 @@ public static class Scene
     private static GameObject Body(string name, float radius)
     {
         GameObject g = Make(name, prefabs);
-        g.AddComponent<Rigidbody2D>().gravityScale = 0;
+        g.AddComponent<Rigidbody2D>();
         CircleCollider2D collider = g.AddComponent<CircleCollider2D>();
         collider.radius = radius;
         collider.isTrigger = true;

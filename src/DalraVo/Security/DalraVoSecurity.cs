@@ -58,12 +58,7 @@ namespace DalraVo.Security
                 throw new ArgumentNullException("sharedSecret");
             }
             Aes aes = Aes.Create();
-#pragma warning disable SYSLIB0060
-            using (Rfc2898DeriveBytes key = new Rfc2898DeriveBytes(sharedSecret, salt, 10000, HashAlgorithmName.SHA256))
-#pragma warning restore SYSLIB0060
-            {
-                aes.Key = key.GetBytes(32);
-            }
+            aes.Key = Rfc2898DeriveBytes.Pbkdf2(sharedSecret, salt, 10000, HashAlgorithmName.SHA256, 32);
             return aes;
         }
     }

@@ -21,20 +21,10 @@ namespace DalraVo
 
         public SkinSprites SkinSprites { get { return skinSprites; } }
 
-        /// <summary>
-        /// The store's first skin is always open; others from the saved flag, else the Inspector default.
-        /// </summary>
+        /// <summary>From the saved flag, else the Inspector default.</summary>
         public bool Opened
         {
-            get
-            {
-                SkinStoreManager manager = SkinStoreManager.Instance;
-                if (manager != null && manager.SkinStore.skins.Count > 0 && manager.SkinStore.skins[0] == this)
-                {
-                    return true;
-                }
-                return PlayerPrefs.GetInt("SkinOpened_" + name, openedByDefault ? 1 : 0) == 1;
-            }
+            get { return PlayerPrefs.GetInt("SkinOpened_" + name, openedByDefault ? 1 : 0) == 1; }
             set { PlayerPrefs.SetInt("SkinOpened_" + name, value ? 1 : 0); }
         }
 

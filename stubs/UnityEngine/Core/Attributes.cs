@@ -9,11 +9,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
     public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    public class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-    public sealed class DisallowMultipleComponent : Attribute { }
-    public sealed class ExecuteInEditMode : Attribute { }
     public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
@@ -66,13 +61,5 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name => "Main";
-    }
-    public static class SceneManager
-    {
-        public static void LoadScene(string name) { Debug.Log("LoadScene " + name); }
-        public static void LoadScene(int index) { Debug.Log("LoadScene " + index); }
-    }
+    public static class SceneManager { }
 }

@@ -339,10 +339,4 @@ namespace UnityEngine
         public WaitUntil(Func<bool> predicate) { f = predicate; }
         public override bool keepWaiting => !f();
     }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> f;
-        public WaitWhile(Func<bool> predicate) { f = predicate; }
-        public override bool keepWaiting => f();
-    }
 }

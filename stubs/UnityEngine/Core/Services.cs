@@ -13,8 +13,6 @@ namespace UnityEngine
         private static void Write(string prefix, object m) { Console.WriteLine(prefix + m); }
         public static void Log(object m) { Write("", m); }
         public static void Log(object m, Object context) { Write("", m); }
-        public static void LogWarning(object m) { Write("Warning: ", m); }
-        public static void LogWarning(object m, Object context) { Write("Warning: ", m); }
         public static void LogError(object m) { Write("Error: ", m); }
         public static void LogError(object m, Object context) { Write("Error: ", m); }
         public static void LogException(Exception e) { LogException(e, null); }
@@ -117,7 +115,6 @@ namespace UnityEngine
     }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
     public static class Application
     {
@@ -125,8 +122,6 @@ namespace UnityEngine
         public static string version => "1.0";
         public static string identifier => "com.example.arena";
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
-        public static void Quit() { Debug.Log("Application.Quit"); }
     }
 }

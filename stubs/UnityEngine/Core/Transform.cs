@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-
     public class Transform : Component, IEnumerable
     {
         internal Vector3 lp, ls = Vector3.one;
@@ -49,17 +47,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
         }
         private static float Div(float a, float b) => b == 0 ? 0 : a / b;
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public void Translate(Vector3 v) { Translate(v, Space.Self); }
-        public void Translate(Vector3 v, Space s) { position += s == Space.Self ? TransformDirection(v) : v; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-        public void Rotate(Vector3 e) { Rotate(e, Space.Self); }
-        public void Rotate(Vector3 e, Space s)
-        {
-            if (s == Space.Self) lr = lr * Quaternion.Euler(e);
-            else rotation = Quaternion.Euler(e) * rotation;
-        }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)

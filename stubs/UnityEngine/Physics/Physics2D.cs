@@ -4,26 +4,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public float angularVelocity, drag, angularDrag = 0.05f, gravityScale = 1f;
-        public RigidbodyType2D bodyType;
         [NonSerialized] internal bool synced;
         [NonSerialized] private Vector2 pos;
         [NonSerialized] private float rot;
         [NonSerialized] private Vector3 lastPos;
         [NonSerialized] private Quaternion lastRot;
-        [NonSerialized] private bool movePos, moveRot, posSet, rotSet;
-        [NonSerialized] private Vector2 movePosTo;
-        [NonSerialized] private float moveRotTo;
-
-        public bool isKinematic
-        {
-            get { return bodyType == RigidbodyType2D.Kinematic; }
-            set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        }
+        [NonSerialized] private bool posSet, rotSet;
 
         /// <summary>The body's own position: taken from the transform at a step only if the transform moved.</summary>
         public Vector2 position
@@ -37,7 +26,6 @@ namespace UnityEngine
             get { Sync(); return rot; }
             set { Sync(); rot = value; rotSet = true; }
         }
-
 
         private void Sync()
         {
@@ -61,32 +49,18 @@ namespace UnityEngine
             Transform t = transform;
             if (t.position != lastPos) { pos = t.position; lastPos = t.position; }
             if (t.rotation != lastRot) { rot = t.rotation.eulerAngles.z; lastRot = t.rotation; }
-            Vector2 p0 = pos;
-            float r0 = rot;
-            if (bodyType == RigidbodyType2D.Dynamic)
-            {
-                velocity += Physics2D.gravity * gravityScale * dt;
-                velocity *= 1f / (1f + dt * drag);
-                angularVelocity *= 1f / (1f + dt * angularDrag);
-            }
-            if (bodyType != RigidbodyType2D.Static)
+            if (velocity != Vector2.zero || posSet)
             {
                 pos += velocity * dt;
-                rot += angularVelocity * dt;
-            }
-            if (movePos) pos = movePosTo;
-            if (moveRot) rot = moveRotTo;
-            if (pos != p0 || movePos || posSet)
-            {
                 t.position = new Vector3(pos.x, pos.y, t.position.z);
                 lastPos = t.position;
             }
-            if (rot != r0 || moveRot || rotSet)
+            if (rotSet)
             {
                 t.rotation = Quaternion.Euler(0f, 0f, rot);
                 lastRot = t.rotation;
             }
-            movePos = moveRot = posSet = rotSet = false;
+            posSet = rotSet = false;
         }
 
         private void Awake() { Physics2D.bodies.Add(this); Physics2D.bodyVersion++; synced = true; Take(); }
@@ -226,7 +200,6 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public static Vector2 gravity = new Vector2(0f, -9.81f);
         internal static int ids, bodyVersion;
         internal static readonly List<Rigidbody2D> bodies = new List<Rigidbody2D>();
         internal static readonly List<Collider2D> colliders = new List<Collider2D>();

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Animator playing states whose clip data the scene gives, animation events, AnimationCurve (keys only).
+// Stand-in for the Unity engine (UnityEngine): Animator playing states whose clip data the scene gives, animation events, AnimationCurve (no data).
 using System;
 using System.Collections.Generic;
 
@@ -8,16 +8,12 @@ namespace UnityEngine
     {
         public string functionName;
         public float time;
-
-        public AnimationEvent() { }
-        public AnimationEvent(string functionName, float time) { this.functionName = functionName; this.time = time; }
     }
 
     public class Animator : Behaviour
     {
         private class Clip { public float length; public AnimationEvent[] events; }
 
-        public float speed = 1f;
         private Dictionary<string, Clip> clips;
         [NonSerialized] private string state;
         [NonSerialized] private float time;
@@ -53,7 +49,7 @@ namespace UnityEngine
             Clip c = Current;
             if (c == null || time >= c.length) return;
             float from = time;
-            time = Math.Min(c.length, time + Time.deltaTime * speed);
+            time = Math.Min(c.length, time + Time.deltaTime);
             bool first = fresh;
             fresh = false;
             int p = plays;
@@ -62,16 +58,7 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Empty: RankingData keeps one and nothing reads it.</summary>
     [Serializable]
-    public struct Keyframe
-    {
-        public float time, value;
-    }
-
-    /// <summary>Holds its keys only: RankingData keeps one and nothing evaluates it.</summary>
-    [Serializable]
-    public class AnimationCurve
-    {
-        public Keyframe[] keys = new Keyframe[0];
-    }
+    public class AnimationCurve { }
 }

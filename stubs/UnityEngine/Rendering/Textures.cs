@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
     public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
 
     /// <summary>A pixel grid (row-major, y up); a whole-grid fill stays one colour until a pixel is needed.</summary>
     internal sealed class Pix
@@ -35,7 +34,6 @@ namespace UnityEngine
     {
         [NonSerialized] internal Pix pix = new Pix(0, 0);
         public FilterMode filterMode = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode;
         public virtual int width { get { return pix.w; } }
         public virtual int height { get { return pix.h; } }
 
@@ -67,12 +65,10 @@ namespace UnityEngine
             format = textureFormat;
         }
 
-        /// <summary>Outside the texture the coordinates repeat or clamp by wrapMode, as Unity.</summary>
+        /// <summary>Outside the texture the coordinates clamp to the edge.</summary>
         public Color GetPixel(int x, int y)
         {
-            if (pix.w == 0 || pix.h == 0) return Color.clear;
-            if (wrapMode == TextureWrapMode.Clamp) return At(x, y);
-            return pix.Get(((x % pix.w) + pix.w) % pix.w, ((y % pix.h) + pix.h) % pix.h);
+            return pix.w == 0 || pix.h == 0 ? Color.clear : At(x, y);
         }
 
         /// <summary>Out of range: ignored.</summary>
@@ -133,13 +129,11 @@ namespace UnityEngine
         private static Pix buffer;
         public static int width { get { return w; } }
         public static int height { get { return h; } }
-        public static bool fullScreen;
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             w = width;
             h = height;
-            fullScreen = fullscreen;
             buffer = null;
         }
 
