@@ -65,6 +65,7 @@ public class ClownEvents : MonoBehaviour
                 // Parse errors are only logged, and EventMap keeps whatever was added before the
                 // failure.
                 Processjson(www.text);
+                FireOnSpecialEvent();
             }
             catch (Exception e)
             {

@@ -50,9 +50,12 @@ public class EventTests
     public void ParserHalvesTheCellsLaterNamesWinAndFailuresKeepTheMap()
     {
         Game.Start();
+        int fired = 0;
+        ClownEvents.onSpecialEvent += () => fired++;
 
         // More names than values: the first half of all cells are names, the second half values.
         Fetch(Row("A", "B", "C") + Row("7", "8"));
+        Assert.Equal(1, fired);
         Assert.Equal("C", Events.EventMap["A"]);
         Assert.Equal("7", Events.EventMap["B"]);
         Assert.False(Events.EventMap.ContainsKey("C"));
@@ -67,6 +70,7 @@ public class EventTests
         Assert.Contains("Index was outside the bounds of the array.", Game.Log.ToString());
         Assert.Equal(count, Events.EventMap.Count);
         Assert.Equal("1", Events.EventMap["Easter"]);
+        Assert.Equal(2, fired);
     }
 
     [Fact]
