@@ -13,24 +13,16 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0, m_Type1;
         public RequireComponent(Type t) { m_Type0 = t; }
         public RequireComponent(Type t, Type t1) : this(t) { m_Type1 = t1; }
-        public RequireComponent(Type t, Type t1, Type t2) : this(t, t1) { m_Type2 = t2; }
     }
-}
-
-namespace UnityEngine.Serialization
-{
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
 }
 
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 a);
-    public delegate void UnityAction<T0, T1>(T0 a, T1 b);
-    public delegate void UnityAction<T0, T1, T2>(T0 a, T1 b, T2 c);
 
     /// Listeners added in code; not serialized, so a clone starts without them.
     [Serializable]
@@ -55,8 +47,6 @@ namespace UnityEngine.Events
     }
     [Serializable] public class UnityEvent : UnityEventBase<UnityAction> { public void Invoke() => Fire(d => d()); }
     [Serializable] public class UnityEvent<T0> : UnityEventBase<UnityAction<T0>> { public void Invoke(T0 a) => Fire(d => d(a)); }
-    [Serializable] public class UnityEvent<T0, T1> : UnityEventBase<UnityAction<T0, T1>> { public void Invoke(T0 a, T1 b) => Fire(d => d(a, b)); }
-    [Serializable] public class UnityEvent<T0, T1, T2> : UnityEventBase<UnityAction<T0, T1, T2>> { public void Invoke(T0 a, T1 b, T2 c) => Fire(d => d(a, b, c)); }
 }
 
 namespace UnityEngine.SceneManagement

@@ -26,18 +26,9 @@ namespace UnityEngine
 
         public static void Destroy(Object o) { Destroy(o, 0); }
         public static void Destroy(Object o, float t) { if (o) Engine.QueueDestroy(o, t); }
-        public static Object Instantiate(Object o) => Cloner.Clone(o, null, true, null, null);
-        public static Object Instantiate(Object o, Transform parent) => Cloner.Clone(o, parent, false, null, null);
-        public static Object Instantiate(Object o, Transform parent, bool worldStays) => Cloner.Clone(o, parent, worldStays, null, null);
-        public static Object Instantiate(Object o, Vector3 p, Quaternion r) => Cloner.Clone(o, null, true, p, r);
         public static Object Instantiate(Object o, Vector3 p, Quaternion r, Transform parent) => Cloner.Clone(o, parent, true, p, r);
-        public static T Instantiate<T>(T o) where T : Object => (T)Instantiate((Object)o);
-        public static T Instantiate<T>(T o, Transform parent) where T : Object => (T)Instantiate((Object)o, parent);
-        public static T Instantiate<T>(T o, Transform parent, bool worldStays) where T : Object => (T)Instantiate((Object)o, parent, worldStays);
-        public static T Instantiate<T>(T o, Vector3 p, Quaternion r) where T : Object => (T)Instantiate((Object)o, p, r);
         public static T Instantiate<T>(T o, Vector3 p, Quaternion r, Transform parent) where T : Object => (T)Instantiate((Object)o, p, r, parent);
         public static T[] FindObjectsOfType<T>() where T : Object => Engine.All<T>(true).ToArray();
-        public static T FindObjectOfType<T>() where T : Object => Engine.All<T>(true).FirstOrDefault();
     }
 
     public sealed class GameObject : Object
@@ -47,7 +38,6 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] types) : this(name, false)
         {
             foreach (Type t in types)
@@ -62,7 +52,6 @@ namespace UnityEngine
             Engine.objects.Add(this);
             Attach(new Transform());
         }
-        public GameObject gameObject => this;
         public Transform transform => (Transform)comps[0];
         public bool activeSelf => active;
         public bool activeInHierarchy
@@ -73,7 +62,6 @@ namespace UnityEngine
                 return active && !inert && !destroyed && (p == null || p.go.activeInHierarchy);
             }
         }
-        public bool CompareTag(string t) => tag == t;
         public void SetActive(bool value)
         {
             if (active == value || destroyed)
@@ -113,7 +101,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type rt in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+                foreach (Type rt in new[] { r.m_Type0, r.m_Type1 })
                 {
                     if (rt != null && GetComponent(rt) == null) AddComponent(rt);
                 }
@@ -128,10 +116,7 @@ namespace UnityEngine
         public T GetComponent<T>() { foreach (Component c in comps) if (c is T r) return r; return default(T); }
         public Component GetComponent(Type t) => comps.FirstOrDefault(t.IsInstanceOfType);
         public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
-        public Component[] GetComponents(Type t) => comps.Where(t.IsInstanceOfType).ToArray();
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => Tree(includeInactive).SelectMany(g => g.comps).OfType<T>().FirstOrDefault();
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Tree(includeInactive).SelectMany(g => g.comps).OfType<T>().ToArray();
         public T GetComponentInParent<T>()
         {
@@ -149,9 +134,6 @@ namespace UnityEngine
                 }
             }
         }
-        public void SendMessage(string name) { SendMessage(name, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string name, object value) { SendMessage(name, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string name, SendMessageOptions o) { SendMessage(name, null, o); }
         public void SendMessage(string name, object value, SendMessageOptions o)
         {
             bool found = false;
@@ -167,7 +149,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + name + " has no receiver!");
             }
         }
-        public static GameObject Find(string name) => Engine.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
     }
 
     public class Component : Object
@@ -179,19 +160,12 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
-        public string tag { get => go.tag; set => go.tag = value; }
         public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type t) => go.GetComponent(t);
         public T[] GetComponents<T>() => go.GetComponents<T>();
-        public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public void SendMessage(string name) { go.SendMessage(name); }
-        public void SendMessage(string name, object value) { go.SendMessage(name, value); }
-        public void SendMessage(string name, object value, SendMessageOptions o) { go.SendMessage(name, value, o); }
         internal virtual bool On => true;
     }
 
@@ -227,7 +201,6 @@ namespace UnityEngine
             return c;
         }
         public void StopCoroutine(Coroutine c) { if (c != null) c.done = true; }
-        public void StopCoroutine(IEnumerator e) { foreach (Coroutine c in Engine.routines) if (c.it == e) c.done = true; }
         public void StopAllCoroutines() { foreach (Coroutine c in Engine.routines) if (c.owner == this) c.done = true; }
     }
 }

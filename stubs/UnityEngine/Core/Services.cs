@@ -12,16 +12,13 @@ namespace UnityEngine
     {
         private static void Write(string prefix, object m) { Console.WriteLine(prefix + m); }
         public static void Log(object m) { Write("", m); }
-        public static void Log(object m, Object context) { Write("", m); }
         public static void LogError(object m) { Write("Error: ", m); }
-        public static void LogError(object m, Object context) { Write("Error: ", m); }
         public static void LogException(Exception e) { LogException(e, null); }
         public static void LogException(Exception e, Object context)
         {
             string at = (e.StackTrace ?? "").Split('\n')[0].Trim();
             Write("Exception: ", e.GetType().Name + ": " + e.Message + (at.Length > 0 ? " (" + at + ")" : ""));
         }
-        public static void Assert(bool c) { if (!c) LogError("Assertion failed"); }
     }
 
     /// Saved to the JSON file FilePath; setting FilePath loads that file.
@@ -78,7 +75,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public TextAsset() { }
-        public TextAsset(string text) { bytes = Encoding.UTF8.GetBytes(text); }
         public byte[] bytes { get; internal set; }
         public string text => Encoding.UTF8.GetString(bytes);
         public override string ToString() => text;

@@ -24,13 +24,8 @@ namespace UnityEngine
             get { return par == null ? lr : par.rotation * lr; }
             set { lr = par == null ? value : Quaternion.Inverse(par.rotation) * value; }
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => par == null ? ls : Vector3.Scale(par.lossyScale, ls);
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
         public Transform parent { get => par; set => SetParent(value, true); }
-        public Transform root => par == null ? this : par.root;
         public int childCount => kids.Count;
         public Transform GetChild(int i) => kids[i];
         public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
@@ -71,15 +66,5 @@ namespace UnityEngine
             Engine.Switch(go, was);
         }
         public int GetSiblingIndex() => par == null ? 0 : par.kids.IndexOf(this);
-        public Transform Find(string path)
-        {
-            Transform t = this;
-            foreach (string n in path.Split('/'))
-            {
-                t = t.kids.Find(k => k.go.name == n);
-                if (t == null) return null;
-            }
-            return t;
-        }
     }
 }

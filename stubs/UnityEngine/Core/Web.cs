@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         private static readonly HttpClient client = new HttpClient();
         private readonly Task<byte[]> task;
@@ -42,6 +42,5 @@ namespace UnityEngine
         public string error { get { Finish(); return fault; } }
         public byte[] bytes { get { Finish(); return data ?? new byte[0]; } }
         public string text => Encoding.UTF8.GetString(bytes);
-        public void Dispose() { }
     }
 }

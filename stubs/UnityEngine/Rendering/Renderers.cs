@@ -35,7 +35,6 @@ namespace UnityEngine
 
     public class TrailRenderer : Renderer
     {
-        public float time = 5f;
         public void Clear() { }
     }
 
@@ -55,11 +54,6 @@ namespace UnityEngine
         static Camera()
         {
             Engine.Resetting += () => { cams.Clear(); RenderTexture.active = null; GL.custom = false; };
-        }
-
-        public float aspect
-        {
-            get { return targetTexture != null ? (float)targetTexture.width / targetTexture.height : (float)Screen.width / Screen.height; }
         }
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>

@@ -119,8 +119,6 @@ namespace UnityEngine
             pix = new Pix(width, height);
             this.depth = depth;
         }
-
-        public void Release() { pix.Fill(Color.clear); }
     }
 
     public static class Screen
@@ -233,13 +231,5 @@ namespace UnityEngine
         public int[] triangles = new int[0];
         public Vector2[] uv = new Vector2[0];
         public Color32[] colors32 = new Color32[0];
-
-        public Color[] colors
-        {
-            get { return Array.ConvertAll(colors32, c => (Color)c); }
-            set { colors32 = Array.ConvertAll(value, c => (Color32)c); }
-        }
-
-        public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; colors32 = new Color32[0]; }
     }
 }
