@@ -1,10 +1,7 @@
 // Stand-in for the Unity engine's event system (UnityEngine.EventSystems): event data, the current EventSystem and the pointer handler interfaces.
 namespace UnityEngine.EventSystems
 {
-    public class UIBehaviour : MonoBehaviour
-    {
-        public virtual bool IsActive() { return isActiveAndEnabled; }
-    }
+    public class UIBehaviour : MonoBehaviour { }
 
     public class EventSystem : UIBehaviour
     {
@@ -21,11 +18,8 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
-
         public Vector2 position, delta, pressPosition;
         public GameObject pointerEnter, pointerDrag, pointerPress;
-        public InputButton button;
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     }
@@ -34,7 +28,6 @@ namespace UnityEngine.EventSystems
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
