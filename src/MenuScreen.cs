@@ -298,6 +298,9 @@ public class MenuScreen : UIScreen
 
     void EventCheck()
     {
+        // The event button follows the remote Easter flag ("1" or "true" in any case) until the event ends.
+        string easter = ClownEvents.Instance.EventMap["Easter"];
+        EventButton.gameObject.SetActive(!isEventCompleted && (easter.Equals(1.ToString()) || easter.ToLower().Equals("true")));
     }
 
     void StartWithEvent()

@@ -44,6 +44,15 @@ public class EventTests
         Assert.Equal("1", Events.EventMap["Easter"]);
         Assert.Equal("true", Events.EventMap["SystemCheck"]);
         Assert.True(Events.isEventSystemAvailable);
+
+        // The menu's event button follows the sheet's Easter flag, and stays hidden once the event has ended.
+        Fetch(Row("Easter") + Row("0"));
+        Assert.Equal("EventButton is hidden", Game.Do("click EventButton"));
+        Fetch(Row("Easter") + Row("TRUE"));
+        Assert.True(Game.Find<Transform>("EventButton").gameObject.activeInHierarchy);
+        Game.Start(overrides: "{\"eventEndDate\":\"2000-01-01\"}");
+        Fetch(Row("Easter") + Row("1"));
+        Assert.Equal("EventButton is hidden", Game.Do("click EventButton"));
     }
 
     [Fact]
