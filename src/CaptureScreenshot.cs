@@ -91,11 +91,16 @@ public class CaptureScreenshot : MonoBehaviour
         int height = Screen.height;
         // Integer division truncates first: a height of 1921 gives 384 * 4 = 1536.
         int width = (height / 5) * 4;
-        // If the screen is narrower than the 4:5 width, gap goes negative and the read rectangle
-        // starts off-screen.
+        // A screen narrower than the 4:5 width gives its own width to the crop, which keeps its
+        // shape and is centred, so the read rectangle stays on the screen.
+        if (width > Screen.width)
+        {
+            width = (Screen.width / 4) * 4;
+            height = (width / 4) * 5;
+        }
         int gap = (Screen.width - width) / 2;
         screenshotWithLogoTexture = new Texture2D(width, height, TextureFormat.RGB24, false);
-        screenshotWithLogoTexture.ReadPixels(new Rect(gap, 0, width, height), 0, 0);
+        screenshotWithLogoTexture.ReadPixels(new Rect(gap, (Screen.height - height) / 2, width, height), 0, 0);
 
         int i = 0, j = 0;
         int iconGap = (width - iconPixels.Length) / 2;
@@ -124,11 +129,15 @@ public class CaptureScreenshot : MonoBehaviour
 
         int height = Screen.height;
         // (height / 5) * 5 rounds the height down to a multiple of 5, giving a square crop of at
-        // most the screen height.
+        // most the screen height; a narrower screen gives the square its width, centred.
         int width = (height / 5) * 5;
+        if (width > Screen.width)
+        {
+            width = height = Screen.width;
+        }
         int gap = (Screen.width - width) / 2;
         screenshotTexture = new Texture2D(width, height, TextureFormat.RGB24, false);
-        screenshotTexture.ReadPixels(new Rect(gap, 0, width, height), 0, 0);
+        screenshotTexture.ReadPixels(new Rect(gap, (Screen.height - height) / 2, width, height), 0, 0);
 
         screenshotTexture.Apply();
         ScreenshotBackgrounRawImage.texture = screenshotTexture;

@@ -16,12 +16,15 @@ public class ScreenshotTests
         c.TakeScreenshotWithLogo();
         Engine.Step();
         Texture2D t = c.ScreenshotWithLogoTexture;
-        // 4:5 of 1920 is 1536 wide: 228 columns each side lie off the 1080 screen; icon at x (1536 - 72) / 2, y 400 - 1920 / 5
-        Assert.Equal((1536, 1920, 16), (t.width, t.height, c.paddingY));
-        Assert.Equal(Color.red, t.GetPixel(228, 0));
-        Assert.NotEqual(Color.red, t.GetPixel(227, 0));
-        Assert.All(new[] { (732, 16), (803, 87) }, p => Assert.Equal(Color.white, t.GetPixel(p.Item1, p.Item2)));
-        Assert.All(new[] { (731, 16), (732, 15), (804, 87), (803, 88) }, p => Assert.Equal(Color.red, t.GetPixel(p.Item1, p.Item2)));
+        // 4:5 of 1920 is wider than the 1080 screen: the crop is 1080 x 1350, centred; icon at x (1080 - 72) / 2, y 400 - 1920 / 5
+        Assert.Equal((1080, 1350, 16), (t.width, t.height, c.paddingY));
+        Assert.True(t.GetPixels().All(p => p == Color.red || p == Color.white));
+        Assert.All(new[] { (504, 16), (575, 87) }, p => Assert.Equal(Color.white, t.GetPixel(p.Item1, p.Item2)));
+        Assert.All(new[] { (503, 16), (504, 15), (576, 87), (575, 88) }, p => Assert.Equal(Color.red, t.GetPixel(p.Item1, p.Item2)));
+        Screen.SetResolution(1600, 1920, true);
+        c.TakeScreenshotWithLogo();
+        Engine.Step();
+        Assert.Equal((1536, 1920), (c.ScreenshotWithLogoTexture.width, c.ScreenshotWithLogoTexture.height));
     }
 
     [Fact]
@@ -42,9 +45,9 @@ public class ScreenshotTests
         c.TakeScreenshotWithLogo();
         Engine.Step();
         Texture2D t = c.ScreenshotWithLogoTexture;
-        // half size: a 36 px icon at x (768 - 36) / 2, y 200 - 960 / 5, half over black
-        Assert.All(new[] { (366, 8), (401, 43) }, p => Assert.Equal(0.5f, t.GetPixel(p.Item1, p.Item2).g));
-        Assert.All(new[] { (365, 8), (366, 7), (402, 43), (401, 44) }, p => Assert.Equal(0f, t.GetPixel(p.Item1, p.Item2).g));
+        // half size: a 36 px icon at x (540 - 36) / 2, y 200 - 960 / 5, half over black
+        Assert.All(new[] { (252, 8), (287, 43) }, p => Assert.Equal(0.5f, t.GetPixel(p.Item1, p.Item2).g));
+        Assert.All(new[] { (251, 8), (252, 7), (288, 43), (287, 44) }, p => Assert.Equal(0f, t.GetPixel(p.Item1, p.Item2).g));
     }
 
     [Fact]
@@ -64,8 +67,8 @@ public class ScreenshotTests
         Texture2D[] first = kinds.Select(k => { k.take(); Engine.Step(); return k.get(); }).ToArray();
 
         Assert.Same(first[1], Game.Find<RawImage>("ScreenshotBackground").texture);
-        Assert.Equal((1920, 1920), (first[1].width, first[1].height));
-        Assert.Equal(Color.red, first[1].GetPixel(960, 960));
+        Assert.Equal((1080, 1080), (first[1].width, first[1].height));
+        Assert.True(first[1].GetPixels().All(p => p == Color.red));
         Assert.Equal(("Skin4", "Skin4_2"), (first[2].name, c.skinshotCanvas.images[2].sprite.name));
         Assert.Equal(new Color(0.2f, 0.6f, 0.9f, 1), first[2].GetPixel(270, 480));
         Assert.Equal("ScreenshotWithScoreboard", first[3].name);
