@@ -114,8 +114,8 @@ public class AdManager : MonoBehaviour
 
     private void Awake()
     {
-        // Singleton: a second instance destroys its GameObject. Its Awake still continues below
-        // and starts Fyber again.
+        // Singleton: a second instance destroys its GameObject and stops here, so Fyber is not
+        // started again and the no-ads button gets no second listener.
         if (instance == null)
         {
             instance = this;
@@ -123,6 +123,7 @@ public class AdManager : MonoBehaviour
         else
         {
             Destroy(gameObject);
+            return;
         }
 
         #region FyberDisplayAd
@@ -471,10 +472,6 @@ public class AdManager : MonoBehaviour
             if (bannerAdRequestCallback.canShow)
             {
                 ShowBannerAd();
-                if (OnBannerShow != null)
-                {
-                    OnBannerShow.Invoke();
-                }
             }
             else
             {

@@ -247,6 +247,10 @@ public class CaptureScreenshot : MonoBehaviour
         // Reads from the target GPUScale just bound; the fourth argument also rebuilds the mip
         // chain.
         result.ReadPixels(texR, 0, 0, true);
+        // Unbinds and frees the render target GPUScale drew into.
+        RenderTexture rtt = RenderTexture.active;
+        RenderTexture.active = null;
+        Destroy(rtt);
         return result;
     }
     private static void GPUScale(Texture2D src, int width, int height, FilterMode fmode)

@@ -77,6 +77,7 @@ public class ClownEvents : MonoBehaviour
 
             Debug.Log(www.error);
         }
+        www.Dispose();
     }
     private void Processjson(string jsonString)
     {

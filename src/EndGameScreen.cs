@@ -75,6 +75,7 @@ public class EndGameScreen : UIScreen
         {
             VictoryBoard.SetActive(false);
             VictoryIcon.SetActive(false);
+            VictoryStarCount.SetActive(false);
             // Shows the rank as "#N", e.g. rank 7 gives "#7".
             DefeatRank.text = string.Format("#{0}", ScoreManager.LastRank);
             DefeatLastKill.text = ScoreManager.LastKill.ToString();

@@ -332,6 +332,9 @@ public class MapGenerator : MonoBehaviour
 
     private IEnumerator CreateMapRoutine(System.Action OnComplete)
     {
+        // The slices that are not awaited where they start are awaited before OnComplete.
+        List<Coroutine> slices = new List<Coroutine>();
+
         // Parks every object first so the overlap checks below don't collide with last round's
         // layout.
         ResetPositions(treeList);
@@ -349,51 +352,54 @@ public class MapGenerator : MonoBehaviour
         ResetRangeWeaponsData();
         PowerUpPool.Instance.ResetPool();
 
-        // Without a live event map with Easter set to "1", neither branch lays out trees or walls,
-        // yet tents, boxes and weapons are still placed.
-        if (ClownEvents.Instance != null && ClownEvents.Instance.EventMap.Count > 0 && GameManager.Instance.EventPlay)
+        // An event match with Easter on ("1" or "true" in any case, as the menu reads it) gets the
+        // Easter layout; any other match gets the plain one.
+        if (ClownEvents.Instance != null && ClownEvents.Instance.EventMap.Count > 0 && GameManager.Instance.EventPlay
+            && ClownEvents.Instance.EventMap.ContainsKey("Easter") && (ClownEvents.Instance.EventMap["Easter"].Equals("1") || ClownEvents.Instance.EventMap["Easter"].ToLower().Equals("true")))
         {
-            if (ClownEvents.Instance.EventMap.ContainsKey("Easter") && ClownEvents.Instance.EventMap["Easter"].Equals("1"))
-            {
-                mapGround.sprite = grounds[1];
-                // The three slices share one list, so their bounds must not overlap; with 10 trees
-                // the slices are 0-3, 3-6 and 6-10, so integer division leaves no index out.
-                StartCoroutine(LocateObjectsRoutine(easterTreeList, 0, easterTreeList.Count / 3, 6, 1 << GameLayers.Tree.Value));
-                StartCoroutine(LocateObjectsRoutine(easterTreeList, easterTreeList.Count / 3, 2 * easterTreeList.Count / 3, 6, 1 << GameLayers.Tree.Value));
-                // Only the last slice is awaited, so the earlier slices may still be placing trees
-                // when walls start.
-                yield return StartCoroutine(LocateObjectsRoutine(easterTreeList, 2 * easterTreeList.Count / 3, easterTreeList.Count, 6, 1 << GameLayers.Tree.Value));
+            mapGround.sprite = grounds[1];
+            // The three slices share one list, so their bounds must not overlap; with 10 trees
+            // the slices are 0-3, 3-6 and 6-10, so integer division leaves no index out.
+            slices.Add(StartCoroutine(LocateObjectsRoutine(easterTreeList, 0, easterTreeList.Count / 3, 6, 1 << GameLayers.Tree.Value)));
+            slices.Add(StartCoroutine(LocateObjectsRoutine(easterTreeList, easterTreeList.Count / 3, 2 * easterTreeList.Count / 3, 6, 1 << GameLayers.Tree.Value)));
+            // Only the last slice is awaited, so the earlier slices may still be placing trees
+            // when walls start.
+            yield return StartCoroutine(LocateObjectsRoutine(easterTreeList, 2 * easterTreeList.Count / 3, easterTreeList.Count, 6, 1 << GameLayers.Tree.Value));
 
-                StartCoroutine(LocateObjectsRoutine(easterWallList, 0, easterWallList.Count / 2, 3, 1 << GameLayers.Wall.Value));
-                yield return StartCoroutine(LocateObjectsRoutine(easterWallList, easterWallList.Count / 2, easterWallList.Count, 2, 1 << GameLayers.Wall.Value));
+            slices.Add(StartCoroutine(LocateObjectsRoutine(easterWallList, 0, easterWallList.Count / 2, 3, 1 << GameLayers.Wall.Value)));
+            yield return StartCoroutine(LocateObjectsRoutine(easterWallList, easterWallList.Count / 2, easterWallList.Count, 2, 1 << GameLayers.Wall.Value));
 
-                StartCoroutine(LocateObjectsRoutine(easterEggList, 0, easterEggList.Count / 2, 4, 1 << GameLayers.Box.Value));
-                yield return StartCoroutine(LocateObjectsRoutine(easterEggList, easterEggList.Count / 2, easterEggList.Count, 4, 1 << GameLayers.Box.Value));
-            }
+            slices.Add(StartCoroutine(LocateObjectsRoutine(easterEggList, 0, easterEggList.Count / 2, 4, 1 << GameLayers.Box.Value)));
+            yield return StartCoroutine(LocateObjectsRoutine(easterEggList, easterEggList.Count / 2, easterEggList.Count, 4, 1 << GameLayers.Box.Value));
         }
 		else
 		{
             mapGround.sprite = grounds[0];
-            StartCoroutine(LocateObjectsRoutine(treeList, 0, treeList.Count / 3, 6, 1 << GameLayers.Tree.Value));
-            StartCoroutine(LocateObjectsRoutine(treeList, treeList.Count / 3, 2 * treeList.Count / 3, 6, 1 << GameLayers.Tree.Value));
+            slices.Add(StartCoroutine(LocateObjectsRoutine(treeList, 0, treeList.Count / 3, 6, 1 << GameLayers.Tree.Value)));
+            slices.Add(StartCoroutine(LocateObjectsRoutine(treeList, treeList.Count / 3, 2 * treeList.Count / 3, 6, 1 << GameLayers.Tree.Value)));
             yield return StartCoroutine(LocateObjectsRoutine(treeList, 2 * treeList.Count / 3, treeList.Count, 6, 1 << GameLayers.Tree.Value));
 
-            StartCoroutine(LocateObjectsRoutine(wallList, 0, wallList.Count / 2, 3, 1 << GameLayers.Wall.Value));
+            slices.Add(StartCoroutine(LocateObjectsRoutine(wallList, 0, wallList.Count / 2, 3, 1 << GameLayers.Wall.Value)));
             yield return StartCoroutine(LocateObjectsRoutine(wallList, wallList.Count / 2, wallList.Count, 2, 1 << GameLayers.Wall.Value));
         }
 
         // Tents keep clear of trees and walls, so trees and walls need to be placed first.
-        StartCoroutine(LocateObjectsRoutine(tentList, 0, tentList.Count / 2, 12, 1 << GameLayers.Wall.Value | 1 << GameLayers.Tree.Value));
+        slices.Add(StartCoroutine(LocateObjectsRoutine(tentList, 0, tentList.Count / 2, 12, 1 << GameLayers.Wall.Value | 1 << GameLayers.Tree.Value)));
         yield return StartCoroutine(LocateObjectsRoutine(tentList, tentList.Count / 2, tentList.Count, 12, 1 << GameLayers.Wall.Value | 1 << GameLayers.Tree.Value));
 
         PowerUpPool.Instance.SpreadOnMap();
 
         // Boxes check walls but not trees or tents, so they can land next to those.
-        StartCoroutine(LocateObjectsRoutine(boxList, 0, boxList.Count / 2, 4, 1 << GameLayers.Box.Value | 1 << GameLayers.Wall.Value));
+        slices.Add(StartCoroutine(LocateObjectsRoutine(boxList, 0, boxList.Count / 2, 4, 1 << GameLayers.Box.Value | 1 << GameLayers.Wall.Value)));
         yield return StartCoroutine(LocateObjectsRoutine(boxList, boxList.Count / 2, boxList.Count, 4, 1 << GameLayers.Box.Value | 1 << GameLayers.Wall.Value));
 
-        StartCoroutine(LocateObjectsRoutine(idleWeaponList, 0, idleWeaponList.Count / 2, 3, 1 << GameLayers.Box.Value | 1 << GameLayers.Weapon.Value | 1 << GameLayers.Wall.Value));
+        slices.Add(StartCoroutine(LocateObjectsRoutine(idleWeaponList, 0, idleWeaponList.Count / 2, 3, 1 << GameLayers.Box.Value | 1 << GameLayers.Weapon.Value | 1 << GameLayers.Wall.Value)));
         yield return StartCoroutine(LocateObjectsRoutine(idleWeaponList, idleWeaponList.Count / 2, idleWeaponList.Count, 3, 1 << GameLayers.Box.Value | 1 << GameLayers.Weapon.Value | 1 << GameLayers.Wall.Value));
+
+        foreach (Coroutine slice in slices)
+        {
+            yield return slice;
+        }
 
         if (OnComplete != null)
         {

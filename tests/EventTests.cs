@@ -120,7 +120,7 @@ public class EventTests
     }
 
     [Fact]
-    public void EventButtonOpensTheTutorialFirstAndEasterOffPlacesNoTreesOrWalls()
+    public void EventButtonOpensTheTutorialFirstAndOnlyEasterOnLaysTheEasterMap()
     {
         Game.Start();
         // The menu only starts once the tutorial was seen: the flag is cleared under it.
@@ -130,11 +130,18 @@ public class EventTests
         Assert.Contains("screen: Tutorial", Game.Do("screen"));
         Assert.False(GameManager.Instance.EventPlay);
 
+        // A sheet's boolean true turns Easter on for the map as for the menu.
+        Game.Start();
+        Fetch(Row("Easter") + Row("TRUE"));
+        Game.StartMatch("EventButton");
+        Assert.Equal("EasterGround", Game.Find<SpriteRenderer>("Ground").sprite.name);
+        Assert.Equal(10, Placed("EggContainer", "EasterEgg"));
+
         Game.Start();
         Events.EventMap["Easter"] = "0";
         Game.StartMatch("EventButton");
         Assert.Equal(1, ScoreManager.PlayEasterXTimes);
-        Assert.Equal(0, Placed("TreeContainer") + Placed("WallContainer") + Placed("EggContainer"));
-        Assert.True(Placed("TentContainer") > 0);
+        Assert.NotEqual("EasterGround", Game.Find<SpriteRenderer>("Ground").sprite.name);
+        Assert.Equal((12, 10, 0), (Placed("TreeContainer"), Placed("WallContainer"), Placed("EggContainer")));
     }
 }

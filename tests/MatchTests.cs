@@ -203,6 +203,12 @@ public class MatchTests
         Assert.Equal("screen: Menu", Open());
         Assert.False(confetti.activeSelf);
         Assert.False(Game.Find<Animator>("VictoryAnim").gameObject.activeSelf);
+
+        // The screen is reused: a defeat after the win hides the win's star count.
+        Game.StartMatch();
+        Player.GetHit(1000);
+        Game.Do("wait 0.1");
+        Assert.False(Game.Find<Transform>("VictoryStarCount").gameObject.activeSelf);
     }
 
     [Fact]

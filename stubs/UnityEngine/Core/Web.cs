@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         private static readonly HttpClient client = new HttpClient();
         private readonly Task<byte[]> task;
@@ -42,5 +42,7 @@ namespace UnityEngine
         public string error { get { Finish(); return fault; } }
         public byte[] bytes { get { Finish(); return data ?? new byte[0]; } }
         public string text => Encoding.UTF8.GetString(bytes);
+        /// <summary>Drops the response held by the request.</summary>
+        public void Dispose() { data = null; }
     }
 }
