@@ -159,7 +159,7 @@ public class AdManager : MonoBehaviour
 
     private void OnEnable()
     {
-        FyberCallback.NativeError += new Action<string>(HandleNativeExceptionReceivedFromSDK);
+        FyberCallback.NativeError += HandleNativeExceptionReceivedFromSDK;
         GameManager.OnGameStart += GameManager_OnGameStart;
         GameManager.OnGameEnd += GameManager_OnGameEnd;
         Utils.OnSessionCountChanged += Utils_OnSessionCountChanged;
@@ -175,7 +175,7 @@ public class AdManager : MonoBehaviour
 
     private void OnDisable()
     {
-        FyberCallback.NativeError -= new Action<string>(HandleNativeExceptionReceivedFromSDK);
+        FyberCallback.NativeError -= HandleNativeExceptionReceivedFromSDK;
         GameManager.OnGameStart -= GameManager_OnGameStart;
         GameManager.OnGameEnd -= GameManager_OnGameEnd;
         Utils.OnSessionCountChanged -= Utils_OnSessionCountChanged;

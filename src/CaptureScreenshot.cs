@@ -111,7 +111,7 @@ public class CaptureScreenshot : MonoBehaviour
                 // Alpha is the blend factor, so transparent icon pixels keep the screenshot and
                 // opaque ones replace it.
                 screenshotWithLogoTexture.SetPixel(iconGap + i, paddingY + j,
-                Color.Lerp(screenshotWithLogoTexture.GetPixel(iconGap + i, paddingY + j), iconPixels[i][j], iconPixels[i][j].a / 1f));
+                Color.Lerp(screenshotWithLogoTexture.GetPixel(iconGap + i, paddingY + j), iconPixels[i][j], iconPixels[i][j].a));
             }
         }
         screenshotWithLogoTexture.Apply();

@@ -38,7 +38,6 @@ public class MeleeWeaponHolder : WeaponHolder
 
 	public void SetWeapon(MeleeWeaponData data)
 	{
-		this.data = null;
 		this.data = data;
 	}
 
@@ -74,7 +73,7 @@ public class MeleeWeaponHolder : WeaponHolder
 	{
 		// OverlapBoxNonAlloc fills at most 3 colliders, so any hitboxes beyond the third in the
 		// box are ignored; the box sits 2 units ahead along MoveDirection.
-		for (int i = Physics2D.OverlapBoxNonAlloc((Vector2)(base.transform.position) + owner.MoveDirection * 2f, new Vector2(4.5f, 3f), owner.rigidbody.rotation,
+		for (int i = Physics2D.OverlapBoxNonAlloc((Vector2)transform.position + owner.MoveDirection * 2f, new Vector2(4.5f, 3f), owner.rigidbody.rotation,
             enemies, 1 << GameLayers.HitBox.Value), count = 0; count < i; count++)
 		{
             tempCharacter = enemies[count].GetComponent<HitBox>().Owner;

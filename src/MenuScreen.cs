@@ -300,7 +300,7 @@ public class MenuScreen : UIScreen
     {
         // The event button follows the remote Easter flag ("1" or "true" in any case) until the event ends.
         string easter = ClownEvents.Instance.EventMap["Easter"];
-        EventButton.gameObject.SetActive(!isEventCompleted && (easter.Equals(1.ToString()) || easter.ToLower().Equals("true")));
+        EventButton.gameObject.SetActive(!isEventCompleted && (easter.Equals("1") || easter.ToLower().Equals("true")));
     }
 
     void StartWithEvent()
@@ -312,11 +312,11 @@ public class MenuScreen : UIScreen
             bool[] events = new bool[ClownEvents.Instance.EventMap.Values.Count - 1];
      
             // An entry counts as on when it is "1" or "true" in any case.
-            if (ClownEvents.Instance.EventMap["Zombie"].Equals(1.ToString()) || ClownEvents.Instance.EventMap["Zombie"].ToLower().Equals("true"))
+            if (ClownEvents.Instance.EventMap["Zombie"].Equals("1") || ClownEvents.Instance.EventMap["Zombie"].ToLower().Equals("true"))
                 events[0] = true;
-            if (ClownEvents.Instance.EventMap["Chicken"].Equals(1.ToString()) || ClownEvents.Instance.EventMap["Chicken"].ToLower().Equals("true"))
+            if (ClownEvents.Instance.EventMap["Chicken"].Equals("1") || ClownEvents.Instance.EventMap["Chicken"].ToLower().Equals("true"))
                 events[1] = true;
-            if (ClownEvents.Instance.EventMap["Easter"].Equals(1.ToString()) || ClownEvents.Instance.EventMap["Easter"].ToLower().Equals("true"))
+            if (ClownEvents.Instance.EventMap["Easter"].Equals("1") || ClownEvents.Instance.EventMap["Easter"].ToLower().Equals("true"))
                 events[2] = true;
 
             GameManager.Instance.EventPlay = true;
