@@ -12,7 +12,7 @@ public class BunnyManager : Pool<Bunny>
     private int spawnCount;
     private List<Bunny> bunnyOnField;
     private Coroutine spawnRoutine;
-    public int chickenCountOnField
+    public int bunnyCountOnField
     {
         get { return bunnyOnField.Count; }
     }
@@ -168,7 +168,7 @@ public class BunnyManager : Pool<Bunny>
 
     public Character GetZombieFromField()
     {
-        // Throws when the field is empty; callers must check chickenCountOnField first.
+        // Throws when the field is empty; callers must check bunnyCountOnField first.
         return bunnyOnField[0];
     }
 

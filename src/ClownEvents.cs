@@ -85,28 +85,28 @@ public class ClownEvents : MonoBehaviour
         // The text is split on key names instead of being read as JSON, so it depends on the exact
         // response layout.
         string[] allData = jsonString.Split(new[] { "values" }, StringSplitOptions.None);
-        List<string[]> datas1 = new List<string[]>();
-        List<string[]> datas2 = new List<string[]>();
+        List<string[]> rowCells = new List<string[]>();
+        List<string[]> cellParts = new List<string[]>();
 
         foreach (var data in allData)
         {
-            datas1.Add(data.Split(new[] { "stringValue", "numberValue", "boolValue" }, StringSplitOptions.None));
+            rowCells.Add(data.Split(new[] { "stringValue", "numberValue", "boolValue" }, StringSplitOptions.None));
         }
-        for (int i = 1; i < datas1.Count; i++)
-            for (int j = 1; j < datas1[i].Length; j++)
+        for (int i = 1; i < rowCells.Count; i++)
+            for (int j = 1; j < rowCells[i].Length; j++)
             {
 
-                datas2.Add(datas1[i][j].Split(new[] { "\": \"", "\"\n", "\": ", "\n" }, StringSplitOptions.None));
+                cellParts.Add(rowCells[i][j].Split(new[] { "\": \"", "\"\n", "\": ", "\n" }, StringSplitOptions.None));
             }
         // The first half of the values are names and the second half are their matching values. An
         // odd count leaves the last one out.
-        int limit = datas2.Count / 2;
+        int limit = cellParts.Count / 2;
         for (int i = 0; i < limit; i++)
         {
-            if (!EventMap.ContainsKey(datas2[i][1]))
-                EventMap.Add(datas2[i][1], datas2[limit + i][1]);
+            if (!EventMap.ContainsKey(cellParts[i][1]))
+                EventMap.Add(cellParts[i][1], cellParts[limit + i][1]);
             else
-                EventMap[datas2[i][1]] = datas2[limit + i][1];
+                EventMap[cellParts[i][1]] = cellParts[limit + i][1];
         }
         if (EventMap.Count > 0 && EventMap.ContainsKey("SystemCheck"))
         {

@@ -124,7 +124,7 @@ public class GameManager : MonoBehaviour
         {
             EndGame(1 + Character.AliveCharacters.Count);
         }
-        else if (Character.SpawnedBunnies >= Values.Instance.BunnyCount && BunnyManager.Instance.chickenCountOnField == 0)
+        else if (Character.SpawnedBunnies >= Values.Instance.BunnyCount && BunnyManager.Instance.bunnyCountOnField == 0)
         {
             confetti.SetActive(true);
             EndGame(1);

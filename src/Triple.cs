@@ -16,23 +16,23 @@ public class Triple : RangeWeapon
 			Quaternion rotation = weaponHolder.transform.rotation;
 			Vector3 eulerAngle = rotation.eulerAngles;
 			data.ammo--;
-			Vector2 bullet2 = weaponHolder.position + weaponHolder.Direction * 3;
+			Vector2 bulletPos = weaponHolder.position + weaponHolder.Direction * 3;
 			// This is perpendicular to the aim, which puts the two side bullets beside the centre
 			// one.
-			Vector2 bullet3Offset = Utilities.DegtoVector2(eulerAngle.z + 90) / 1.5f;
+			Vector2 sideOffset = Utilities.DegtoVector2(eulerAngle.z + 90) / 1.5f;
 
 			bullet = BulletPool.Instance.GetItem();
 			// The centre bullet starts half a Direction back, which staggers the row. Each bullet
 			// gets damage/3 with integer division.
 			if (bullet != null)
-				bullet.Fire(weaponHolder.owner, bullet2 - weaponHolder.Direction/2, rotation, Utilities.DegtoVector2(eulerAngle.z) * speed, data.damage/3, data.range, data.minDamageRange, data.minDamagePergentage);
+				bullet.Fire(weaponHolder.owner, bulletPos - weaponHolder.Direction/2, rotation, Utilities.DegtoVector2(eulerAngle.z) * speed, data.damage/3, data.range, data.minDamageRange, data.minDamagePergentage);
 			bullet = BulletPool.Instance.GetItem();
 			if (bullet != null)
-				bullet.Fire(weaponHolder.owner, bullet2 + bullet3Offset, rotation, Utilities.DegtoVector2(eulerAngle.z) * speed, data.damage / 3, data.range, data.minDamageRange, data.minDamagePergentage);
+				bullet.Fire(weaponHolder.owner, bulletPos + sideOffset, rotation, Utilities.DegtoVector2(eulerAngle.z) * speed, data.damage / 3, data.range, data.minDamageRange, data.minDamagePergentage);
 			
 			bullet = BulletPool.Instance.GetItem();
 			if (bullet != null)
-				bullet.Fire(weaponHolder.owner, bullet2 - bullet3Offset, rotation, Utilities.DegtoVector2(eulerAngle.z) * speed, data.damage / 3, data.range, data.minDamageRange, data.minDamagePergentage);
+				bullet.Fire(weaponHolder.owner, bulletPos - sideOffset, rotation, Utilities.DegtoVector2(eulerAngle.z) * speed, data.damage / 3, data.range, data.minDamageRange, data.minDamagePergentage);
 		}
 	}
 

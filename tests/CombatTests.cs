@@ -13,7 +13,7 @@ public class CombatTests
     private static Bunny[] Match(int n, string more = "")
     {
         Begin(",\"characterSpeed\":0,\"bunnyCount\":" + n + more);
-        Game.WaitFor(() => BunnyManager.Instance.chickenCountOnField == n);
+        Game.WaitFor(() => BunnyManager.Instance.bunnyCountOnField == n);
         return Object.FindObjectsOfType<Bunny>();
     }
 
@@ -68,7 +68,7 @@ public class CombatTests
     public void J15_BunniesWanderFleeAndDieIntoGoldenEggs()
     {
         Begin(",\"bunnyCount\":3");
-        Game.WaitFor(() => BunnyManager.Instance.chickenCountOnField == 3);
+        Game.WaitFor(() => BunnyManager.Instance.bunnyCountOnField == 3);
         Bunny[] all = Object.FindObjectsOfType<Bunny>();
         Bunny b = all[0];
         Vector3 p = b.position;
@@ -88,13 +88,13 @@ public class CombatTests
         Assert.Equal(1, P.KillCount);
         Assert.False(b.gameObject.activeSelf);
         Assert.Equal(-2000f, b.position.x);
-        Assert.Equal(2, BunnyManager.Instance.chickenCountOnField);
+        Assert.Equal(2, BunnyManager.Instance.bunnyCountOnField);
         Assert.Contains(Game.Find<Transform>("EggContainer").Cast<Transform>(), e => e.name.StartsWith("Golden") && (Vector2)e.position == at);
 
         P.GetHit(1000);
         Engine.Step();
         Assert.Null(Game.Do("click CloseButton"));
-        Assert.Equal(0, BunnyManager.Instance.chickenCountOnField);
+        Assert.Equal(0, BunnyManager.Instance.bunnyCountOnField);
         Assert.DoesNotContain(" active", Game.Do("list BunnyManager"));
     }
 

@@ -48,7 +48,7 @@ public class MatchTests
             Assert.True(fresh.Count <= 1 && frame < 30);
             Assert.All(fresh, b => Assert.True(Mathf.Abs(b.position.x - cam.position.x) > 30 * 1080 / 1920f || Mathf.Abs(b.position.y - cam.position.y) > 30));
         }
-        Assert.Equal(Values.Instance.BunnyCount, BunnyManager.Instance.chickenCountOnField);
+        Assert.Equal(Values.Instance.BunnyCount, BunnyManager.Instance.bunnyCountOnField);
 
         // container, placing radius, layers it keeps clear of (of its own and earlier kinds)
         int T = 1 << GameLayers.Tree.Value, W = 1 << GameLayers.Wall.Value, B = 1 << GameLayers.Box.Value, X = 1 << GameLayers.Weapon.Value;
@@ -155,7 +155,7 @@ public class MatchTests
     {
         Game.Start();
         Game.StartMatch();
-        Game.WaitFor(() => BunnyManager.Instance.chickenCountOnField == 10);
+        Game.WaitFor(() => BunnyManager.Instance.bunnyCountOnField == 10);
         Game.Do("wait 2");
         foreach (Bunny b in Shown("BunnyManager").Skip(left).Select(t => t.GetComponent<Bunny>()))
         {
@@ -173,7 +173,7 @@ public class MatchTests
         Assert.Null(Game.Do("click ResultBackground"));
         Assert.Equal("screen: Menu", Open());
         Assert.Empty(Shown("BunnyManager"));
-        Assert.Equal(0, BunnyManager.Instance.chickenCountOnField);
+        Assert.Equal(0, BunnyManager.Instance.bunnyCountOnField);
     }
 
     [Fact]
@@ -181,7 +181,7 @@ public class MatchTests
     {
         Game.Start();
         Game.StartMatch();
-        Game.WaitFor(() => BunnyManager.Instance.chickenCountOnField == 10);
+        Game.WaitFor(() => BunnyManager.Instance.bunnyCountOnField == 10);
         Game.Do("wait 3");
         foreach (Bunny b in Shown("BunnyManager").Select(t => t.GetComponent<Bunny>()))
         {
@@ -218,19 +218,19 @@ public class MatchTests
         Game.Start(overrides: "{\"initialCameraSize\":200}");
         Game.StartMatch();
         Game.Do("wait 1");
-        Assert.Equal((0, "screen: Game"), (BunnyManager.Instance.chickenCountOnField, Open()));
+        Assert.Equal((0, "screen: Game"), (BunnyManager.Instance.bunnyCountOnField, Open()));
         Player.meleeWeaponHolder.SetWeapon(GameManager.Instance.GetMeleeWeapon(MeleeWeaponType.Axe));
         Player.GetHit(1000);
         Game.Do("wait 0.1");
         Assert.Null(Game.Do("click CloseButton"));
         JsonUtility.FromJsonOverwrite("{\"initialCameraSize\":10}", Values.Instance);
         Game.Do("wait 1");
-        Assert.Equal(0, BunnyManager.Instance.chickenCountOnField);
+        Assert.Equal(0, BunnyManager.Instance.bunnyCountOnField);
 
         Game.StartMatch("PlaySmallButton");
         Assert.True(Player.IsAlive && Player.Health == 100 && Player.KillCount == 0);
         Assert.Equal(MeleeWeaponType.BareHand, Player.meleeWeaponHolder.Data.type);
-        Game.WaitFor(() => BunnyManager.Instance.chickenCountOnField == 10);
+        Game.WaitFor(() => BunnyManager.Instance.bunnyCountOnField == 10);
         foreach (Bunny b in Shown("BunnyManager").Select(t => t.GetComponent<Bunny>()))
         {
             b.GetHit(1000);

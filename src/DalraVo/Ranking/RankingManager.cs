@@ -156,24 +156,24 @@ namespace DalraVo.Ranking
         {
             // Starts at 1 to count the AI being assigned now, so the share covers all AIs handed
             // out so far, this one included.
-            int temp = 1;
+            int handedOut = 1;
 
             for (int i = 0; i < AiRankHistogram.Length; i++)
             {
-                temp += AiRankHistogram[i];
+                handedOut += AiRankHistogram[i];
             }
 
             // The tally resets once a full batch of totalAiCount has been handed out, so the next
             // call starts a fresh distribution.
-            if (temp == totalAiCount + 1)
+            if (handedOut == totalAiCount + 1)
             {
                 AiRankHistogram = new int[3];
-                temp = 1;
+                handedOut = 1;
             }
 
             // Cumulative share drives the tier: under 5% gold, under 20% silver, the rest bronze.
             // With 20 AIs the first one is 5%, so it lands in silver.
-            float percentage = ((float)temp / totalAiCount) * 100;
+            float percentage = ((float)handedOut / totalAiCount) * 100;
 
             if (percentage < 5)
             {
