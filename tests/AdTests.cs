@@ -53,7 +53,7 @@ public class AdTests : IDisposable
     }
 
     [Fact]
-    public void J26_InterstitialAfterAMatchRewardedButtonAndBanner()
+    public void InterstitialAfterAMatchRewardedButtonAndBanner()
     {
         Game.Start();
         Game.Do("wait 4.9");
@@ -144,7 +144,7 @@ public class AdTests : IDisposable
     }
 
     [Fact]
-    public void J27_NoAdsClickFailsOnTheUnpaidStoreAndAdsStayOn()
+    public void NoAdsClickFailsOnTheUnpaidStoreAndAdsStayOn()
     {
         Game.Start();
         Assert.Null(Game.Do("click NoAdsButton"));

@@ -5,7 +5,7 @@ using Xunit;
 public class BootTests
 {
     [Fact]
-    public void J1_BootLoadsSettingsWarmsPoolsAndStartsTheAdCycles()
+    public void BootLoadsSettingsWarmsPoolsAndStartsTheAdCycles()
     {
         Game.Start(tutorialSeen: false);
 

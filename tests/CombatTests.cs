@@ -65,7 +65,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J15_BunniesWanderFleeAndDieIntoGoldenEggs()
+    public void BunniesWanderFleeAndDieIntoGoldenEggs()
     {
         Begin(",\"bunnyCount\":3");
         Game.WaitFor(() => BunnyManager.Instance.bunnyCountOnField == 3);
@@ -99,7 +99,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J16_MiniGunFiresOneBulletAShotUntilEmptyThenGoesBack()
+    public void MiniGunFiresOneBulletAShotUntilEmptyThenGoesBack()
     {
         Bunny b = Match(1)[0];
         Put(new[] { b }, 6);
@@ -121,7 +121,7 @@ public class CombatTests
     [Theory]
     [InlineData(RangeWeaponType.ShotGun, 5, "-30 -15 0 15 30", 50)]
     [InlineData(RangeWeaponType.Triple, 6, "0 0 0", 70)]
-    public void J16_ShotGunAndTripleSplitTheDamage(RangeWeaponType t, float x, string angles, int health)
+    public void ShotGunAndTripleSplitTheDamage(RangeWeaponType t, float x, string angles, int health)
     {
         Bunny b = Match(1)[0];
         Put(new[] { b }, x);
@@ -135,7 +135,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J16_CooldownFalloffRangeAndNeverTheOwner()
+    public void CooldownFalloffRangeAndNeverTheOwner()
     {
         Bunny b = Match(1, ",\"characterDetectionRange\":20")[0];
         Put(new[] { b }, 13.5f);
@@ -159,7 +159,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J17_LaserBeamGrowsLosesDamageWithDistanceAndGoesBack()
+    public void LaserBeamGrowsLosesDamageWithDistanceAndGoesBack()
     {
         Bunny[] b = Match(2);
         Put(b, 6, 16);
@@ -178,7 +178,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J18_BareHandThenAPickedMeleeWeaponSwings()
+    public void BareHandThenAPickedMeleeWeaponSwings()
     {
         Bunny b = Match(1)[0];
         MeleeWeaponHolder h = P.meleeWeaponHolder;
@@ -201,7 +201,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J18_SwingHitsAtMostThreeInFrontOncePerCooldownNeverTheOwner()
+    public void SwingHitsAtMostThreeInFrontOncePerCooldownNeverTheOwner()
     {
         Bunny[] b = Match(5);
         P.position = A;
@@ -223,7 +223,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J19_WalkingOntoAnIdleWeaponTakesItOffTheMap()
+    public void WalkingOntoAnIdleWeaponTakesItOffTheMap()
     {
         Begin();
         IdleMeleeWeapon w = Object.FindObjectsOfType<IdleMeleeWeapon>().OrderBy(m => (m.transform.position - P.position).sqrMagnitude).First();
@@ -239,7 +239,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J19_DeathModePutsItemsBackOnTheMapWithFreshData()
+    public void DeathModePutsItemsBackOnTheMapWithFreshData()
     {
         Begin("", true);
         IdleRangeWeapon r = Idle(RangeWeaponType.ShotGun);

@@ -35,7 +35,7 @@ public class EventTests
     }
 
     [Fact]
-    public void J12_LaunchReadsTheExampleSheetIntoEventMap()
+    public void LaunchReadsTheExampleSheetIntoEventMap()
     {
         Game.Start();
 
@@ -99,7 +99,7 @@ public class EventTests
     }
 
     [Fact]
-    public void J11_EventButtonStartsAnEasterMatch()
+    public void EventButtonStartsAnEasterMatch()
     {
         Game.Start();
 

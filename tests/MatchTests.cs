@@ -17,7 +17,7 @@ public class MatchTests
     private static string Open() => Game.Do("screen").Split('\n')[0];
 
     [Fact]
-    public void J30_PlayOpensTheLoadingScreenWithOnlyItsContainer()
+    public void PlayOpensTheLoadingScreenWithOnlyItsContainer()
     {
         Game.Start();
         UnityEngine.Random.InitState(1);
@@ -30,7 +30,7 @@ public class MatchTests
     }
 
     [Fact]
-    public void J13_MatchStartLaysOutTheMapPlacesThePlayerAndSpawnsBunniesOffCamera()
+    public void MatchStartLaysOutTheMapPlacesThePlayerAndSpawnsBunniesOffCamera()
     {
         Game.Start(overrides: "{\"initialCameraSize\":30}");
         SkinStoreManager.Instance.SelectedSkinIndex = 2;
@@ -72,7 +72,7 @@ public class MatchTests
     }
 
     [Fact]
-    public void J28_JoystickFieldDragMovesThePlayerWhileHeld()
+    public void JoystickFieldDragMovesThePlayerWhileHeld()
     {
         Game.Start();
         Game.StartMatch();
@@ -97,7 +97,7 @@ public class MatchTests
     }
 
     [Fact]
-    public void J29_StrongerStartShowsEachPowerUpWithItsCountAndANormalStartHidesThem()
+    public void StrongerStartShowsEachPowerUpWithItsCountAndANormalStartHidesThem()
     {
         Game.Start();
         UnityEngine.Random.InitState(2);
@@ -122,7 +122,7 @@ public class MatchTests
     }
 
     [Fact]
-    public void J14_ClosingBorderShrinksAsSetAndHurtsThoseOutside()
+    public void ClosingBorderShrinksAsSetAndHurtsThoseOutside()
     {
         Game.Start(overrides: "{\"shrinkWaitTime\":1,\"shrinkTime\":1,\"shrinkDuration\":2,\"minShrinkSize\":10,\"outsideDamage\":50}");
         Game.StartMatch();
@@ -151,7 +151,7 @@ public class MatchTests
     [InlineData(1, "SecondIcon")]
     [InlineData(2, "ThirdIcon")]
     [InlineData(9, "DefeatIcon")]
-    public void J20_PlayerDeathShowsTheDefeatBoardAndATapGoesBackToTheMenu(int left, string icon)
+    public void PlayerDeathShowsTheDefeatBoardAndATapGoesBackToTheMenu(int left, string icon)
     {
         Game.Start();
         Game.StartMatch();
@@ -177,7 +177,7 @@ public class MatchTests
     }
 
     [Fact]
-    public void J20_LastAliveWinsWithConfettiAndOnlyCloseLeavesResettingIt()
+    public void LastAliveWinsWithConfettiAndOnlyCloseLeavesResettingIt()
     {
         Game.Start();
         Game.StartMatch();

@@ -27,7 +27,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J2_NameFieldShowsSavedNameAcrossRestarts()
+    public void NameFieldShowsSavedNameAcrossRestarts()
     {
         Game.Start();
         Assert.Contains("NameField: " + Application.productName, Screen);
@@ -37,7 +37,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J3_FirstScreenPlayOpensTutorialWhoseActionStartsMatch()
+    public void FirstScreenPlayOpensTutorialWhoseActionStartsMatch()
     {
         Game.Start(tutorialSeen: false);
         Assert.StartsWith("screen: First", Screen);
@@ -49,7 +49,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J4_PlayOpensTutorialFirstThenStartsMatch()
+    public void PlayOpensTutorialFirstThenStartsMatch()
     {
         Game.Start(tutorialSeen: false);
         UIScreenController.Instance.OpenMenuScreen();
@@ -64,7 +64,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J5_TutorialPagesCloseBackToMenuAndIsSaved()
+    public void TutorialPagesCloseBackToMenuAndIsSaved()
     {
         Game.Start(tutorialSeen: false);
         UIScreenController.Instance.OpenMenuScreen();
@@ -86,7 +86,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J6_MenuButtonsOpenScreensAndReachServices()
+    public void MenuButtonsOpenScreensAndReachServices()
     {
         Game.Start();
         Opens("SkinsButton", "Skins", "Skins");
@@ -105,7 +105,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J7_RewardedPlayButtonStartsStrongerMatch()
+    public void RewardedPlayButtonStartsStrongerMatch()
     {
         Game.Start();
         Assert.False(Shown("PlayButtonMultiple"));
@@ -121,7 +121,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J8_BackFromMatchRatePopupElseInterstitial()
+    public void BackFromMatchRatePopupElseInterstitial()
     {
         Game.Start(overrides: "{\"rate\":{\"minSessionCount\":1,\"minPlayTime\":0}}");
         JsonUtility.FromJsonOverwrite("{\"interstitialWaitTime\":0,\"interstitialMinPlayTime\":0}", AdManager.Instance);
@@ -145,7 +145,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J7_ExpiredRewardedAdOnMenuBringsBackNormalPlay()
+    public void ExpiredRewardedAdOnMenuBringsBackNormalPlay()
     {
         Game.Start();
         Game.StartMatch();
@@ -160,7 +160,7 @@ public class MenuTests
     [Theory]
     [InlineData("RateLaterButton", true)]
     [InlineData("RateNowButton", false)]
-    public void J8_RatePopupReturnsAfterLaterButNeverAfterRating(string choice, bool again)
+    public void RatePopupReturnsAfterLaterButNeverAfterRating(string choice, bool again)
     {
         Game.Start(overrides: "{\"rate\":{\"minSessionCount\":1,\"minPlayTime\":0},\"laterRate\":{\"minSessionCount\":1,\"minPlayTime\":0}}");
         Game.StartMatch();
@@ -175,7 +175,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J9_NotifyIconBadgeElseAchievementElseHidden()
+    public void NotifyIconBadgeElseAchievementElseHidden()
     {
         Game.Start();
         Image icon = Game.Find<Image>("AchievementNotifyIcon");
@@ -189,7 +189,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J10_EventCountdownUntilEndThenEventOff()
+    public void EventCountdownUntilEndThenEventOff()
     {
         Game.Start(overrides: End(40));
         Assert.Equal("40<size=80%>D<size=100%>:5<size=80%>H<size=100%>:30<size=80%>M", Game.Find<TextMeshProUGUI>("EventTimeRemaining").text);

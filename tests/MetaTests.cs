@@ -17,7 +17,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void J21_CurrencyPanelShowsTheSavedStarsAndFollowsChangesWhileShown()
+    public void CurrencyPanelShowsTheSavedStarsAndFollowsChangesWhileShown()
     {
         Game.Start();
         string screen = Game.Do("screen");
@@ -37,7 +37,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void J22_AchievementUnlocksOnceAndItsRewardIsCollectedOnce()
+    public void AchievementUnlocksOnceAndItsRewardIsCollectedOnce()
     {
         Game.Start();
         AchievementSystem a = AchievementSystem.Instance;
@@ -82,7 +82,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void J23_RankFollowsPointsAndIsKeptAcrossARestart()
+    public void RankFollowsPointsAndIsKeptAcrossARestart()
     {
         Game.Start();
         RankingManager r = RankingManager.Instance;
@@ -130,7 +130,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void J24_SkinsAreDrawnByTheirOddsAndTheSelectedOneFallsBack()
+    public void SkinsAreDrawnByTheirOddsAndTheSelectedOneFallsBack()
     {
         Game.Start();
         SkinStoreManager s = SkinStoreManager.Instance;

@@ -8,7 +8,7 @@ using Xunit;
 public class ScreenshotTests
 {
     [Fact]
-    public void J25_ScreenshotWithLogoBlendsTheIconAtItsPlace()
+    public void ScreenshotWithLogoBlendsTheIconAtItsPlace()
     {
         Game.Start();
         Camera.main.backgroundColor = Color.red;
